@@ -77,6 +77,7 @@ namespace UnityEngine
     {
         public static int width = 1024, height = 768;
         static ScreenOrientation current = ScreenOrientation.LandscapeLeft;
+        internal static void Reset() { current = ScreenOrientation.LandscapeLeft; }
         public static ScreenOrientation orientation
         {
             get { return current; }
