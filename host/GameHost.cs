@@ -167,7 +167,7 @@ namespace Host
                 go.activeInHierarchy ? "active" : "inactive",
                 string.Join(", ", go.GetComponents<Component>().Select(c => c.GetType().Name)), t.position, t.eulerAngles);
             Mesh mesh = go.GetComponent<MeshFilter>()?.sharedMesh;
-            if (mesh != null) text += " quads " + mesh.vertices.Length / 4;
+            if (mesh != null) text += " quads " + mesh.triangles.Length / 6;
             return text;
         }
     }
