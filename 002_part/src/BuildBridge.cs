@@ -89,7 +89,7 @@ public class BuildBridge : MonoBehaviour
 	int partsPlaced;
 	int remainingParts = 4;
 	
-	bool canClick = true;
+	bool canClick = false;
 	
 	AudioSource[] music;
 	
@@ -504,8 +504,9 @@ public class BuildBridge : MonoBehaviour
 		}
 		else
 		{
-			// The speed control's position and rotation are stored so the next scene can show the
-			// control in the same place.
+			// The speed and the speed control's position and rotation are stored so the next scene
+			// drives on at that speed and shows the control in the same place.
+			GameGlobals.instance.speed = speedGUI.getSpeed();
 			GameGlobals.instance.speedControlPos = speedGUI.getSpeedBtnPos();
 			GameGlobals.instance.speedControlRotation = speedGUI.getSpeedBtnRotation();
 			

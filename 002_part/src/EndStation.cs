@@ -269,14 +269,14 @@ public class EndStation : MonoBehaviour {
 	    }
 	   
 	    
-	    // The shower is created once, on the animation label. After that, stop() is called every
-	    // frame once the duration has passed, which sets stopTime again each time.
+	    // The shower is created once, on the animation label, and stopped once the duration has
+	    // passed.
 	    if (showConfetti && !confettiCreated && endStation.currentLabel == "start_confetti_shower")
 		{
 			createdConfettiShower();
 			confettiCreated = true;
 		}
-		else if (showConfetti && confettiCreated && Time.realtimeSinceStartup >= confettiStartTime + CONFETTI_DURATION)
+		else if (showConfetti && confettiCreated && confettiShower.state != 3 && Time.realtimeSinceStartup >= confettiStartTime + CONFETTI_DURATION)
 		{
 			confettiShower.stop();
 		}

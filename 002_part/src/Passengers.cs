@@ -619,7 +619,7 @@ public class Passengers : MonoBehaviour
 					// The seat clip's frame number minus one indexes passengerMcs, which mirrors
 					// passengerNameToFrameNumber.
 					MovieClip mcPassenger = mcFrontCompartment.getChildByName(passengerMcs[mcFrontCompartment.getCurrentFrame()-1]) as MovieClip;
-					mcPassenger.visible = false;
+					mcFrontCompartment.visible = false;
 					lsCarts[cartIdx].frontCompartmentVacant = true;
 					
 					// The seat clip is hidden and the passenger clip with the same name in the
@@ -634,7 +634,7 @@ public class Passengers : MonoBehaviour
 				if (!lsCarts[cartIdx].backCompartmentVacant && !lsCarts[cartIdx].backPlacedOnThisStation){
 					MovieClip mcBackCompartment = lsCarts[cartIdx].mcBackCompartment.getChildByName("passagersMc") as MovieClip;
 					MovieClip mcPassenger = mcBackCompartment.getChildByName(passengerMcs[mcBackCompartment.getCurrentFrame()-1]) as MovieClip;
-					mcPassenger.visible = false;	
+					mcBackCompartment.visible = false;	
 					lsCarts[cartIdx].backCompartmentVacant = true;
 
 					removePassenger = passengerScene.getChildByName(mcPassenger.name) as MovieClip;

@@ -2738,10 +2738,10 @@ public class TopDown : MonoBehaviour
 				{
 					if(_trackType == eTrackType.curveForthQ)
 					{
-						pos.rotation = pos.rotation - degperframe;	
+						pos.rotation = pos.rotation + degperframe;	
 					}else
 					{
-						pos.rotation = pos.rotation + degperframe;
+						pos.rotation = pos.rotation - degperframe;
 					}
 				}
 	
