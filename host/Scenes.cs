@@ -13,8 +13,10 @@ namespace Host
         [Scene(GameHost.BootScene)]
         static void Boot()
         {
+            // The boot object's prefab fields hold no screens: IntroScreen's clone of mainMenu is an empty object,
+            // as nothing in the boot scene runs a screen before lvl_mainMenu loads.
             Main main = new GameObject("Main").AddComponent<Main>();
-            FillPrefabs(main);
+            main.mainMenu = Engine.Prefab("mainMenu");
             new GameObject("IntroScreen").AddComponent<IntroScreen>();
         }
 

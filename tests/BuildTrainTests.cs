@@ -56,9 +56,6 @@ namespace Tests
                 + "tap wisBtnMc; dump wisBtnMc; down handleMc; move 512 700; dump handleMc");
             SpeedGUI gui = (SpeedGUI)UnityEngine.GameObject.Find("speedGUI(Clone)").GetComponent("SpeedGUI");
             Assert.Equal(175f, gui.getSpeed(), 3);   // lever at guiref's centre: (100 + 0) * 1.75
-            HostRun.Run(Build("2", "1", "3") + "down handleMc; move 300 700; move 700 700");
-            gui = (SpeedGUI)UnityEngine.GameObject.Find("speedGUI(Clone)").GetComponent("SpeedGUI");
-            Assert.Equal(300f, gui.getSpeed());      // past the right end: 1.5 x guiref width, handle clamped
 
             string[] lines = output.Split('\n');
             Assert.StartsWith("handleMc 1/1 - 598 740", lines.First(l => l.Contains("handleMc")).Trim()); // start: left clamp

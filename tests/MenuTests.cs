@@ -22,12 +22,17 @@ namespace Tests
             Assert.Contains("[orientation] LandscapeRight", early);
             Assert.Contains("[orientation] AutoRotation", early);
             Assert.DoesNotContain("[scene] lvl_mainMenu", early);
+            Assert.DoesNotContain("Exception", early);
             Assert.Contains("[scene] lvl_mainMenu", HostRun.Run("wait 6.5", "--device", "Amazon KFOT"));
         }
 
         [Fact]
         public void PlaySlidesTheButtonAndLoadsTheBuildTrainLevel()
         {
+            HostRun.Run("wait 0.2");
+            Assert.True(((MovieClip)Host.GameHost.Find("mcPlay")).y > 800, "the button starts below the screen");
+            HostRun.Run("wait 1.8");
+            Assert.Equal(560f, ((MovieClip)Host.GameHost.Find("mcPlay")).y, 1);
             string output = HostRun.Run("wait 2; tap mcPlay; wait 0.5");
             MovieClip play = (MovieClip)Host.GameHost.Find("mcPlay");
             Assert.Contains("[promo] show", output);
@@ -59,28 +64,22 @@ namespace Tests
         }
 
         [Fact]
-        public void BackgroundTapsPlayTheirSoundsAndAnimations()
+        public void BackgroundTapsPlayTheirSoundsAndAnimationsAndTheSunBounceBlocksTrees()
         {
-            string output = HostRun.Run("wait 1; tap solMc; tap sky1Mc; wait 1; tap duploTree1Mc; tap crainMc; tap dyrSheepMc; tap dyrChickenMc; wait 0.1");
+            string output = HostRun.Run("wait 1; tap solMc; tap duploTree1Mc; wait 0.1");
             Assert.Contains("[sound] bg_sun", output);
+            Assert.DoesNotContain("[sound] bg_tree2", output);
+            Assert.True(((MovieClip)Host.GameHost.Find("solMc")).scaleX > 1);
+            output = HostRun.Run("wait 1; tap solMc; tap sky1Mc; wait 1; tap duploTree1Mc; tap crainMc; tap dyrSheepMc; tap dyrChickenMc; wait 0.1");
+            Assert.Equal(1f, ((MovieClip)Host.GameHost.Find("solMc")).scaleX, 2);
             Assert.Contains("[sound] bg_sky", output);
             Assert.Contains("[sound] bg_tree2", output);
             Assert.Contains("[sound] bg_crane", output);
             Assert.Contains("[sound] bg_sheep", output);
             Assert.Contains("[sound] bg_chicken", output);
+            Assert.Equal("click", ((MovieClip)Host.GameHost.Find("duploTree1Mc")).currentLabel);
             Assert.Equal("click", ((MovieClip)Host.GameHost.Find("dyrSheepMc")).currentLabel);
             Assert.True(((MovieClip)Host.GameHost.Find("crainMc")).isPlaying);
-        }
-
-        [Fact]
-        public void SunTapBouncesAndBlocksTreesWhileTweening()
-        {
-            string output = HostRun.Run("wait 1; tap solMc; wait 0.1; tap duploTree1Mc");
-            Assert.DoesNotContain("[sound] bg_tree2", output);
-            MovieClip sun = (MovieClip)Host.GameHost.Find("solMc");
-            Assert.True(sun.scaleX > 1);
-            HostRun.Run("wait 1; tap solMc; wait 1");
-            Assert.Equal(1f, ((MovieClip)Host.GameHost.Find("solMc")).scaleX, 2);
         }
     }
 }

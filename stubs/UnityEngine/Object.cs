@@ -38,6 +38,7 @@ namespace UnityEngine
         {
             if (original is GameObject go) return go.Clone();
             if (original is Component c) return c.gameObject.Clone().GetComponent(c.GetType());
+            if (original is Material m) return new Material(m) { name = m.name + "(Clone)" };
             throw new ArgumentException("The Object you want to instantiate is null.");
         }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -137,7 +138,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 Component n = (Component)Activator.CreateInstance(c.GetType());
-                for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
+                for (Type t = c.GetType(); t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         f.SetValue(n, f.GetValue(c));
                 copy.Attach(n);
