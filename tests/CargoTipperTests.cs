@@ -1,10 +1,12 @@
+using System.Globalization;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>The cargo level (LoadCargo) and the tipper level (Tipper), reached from the start with the build
-    /// level's right-arrow train: a passenger cart, a two-section cargo cart and a tipper cart.</summary>
+    /// level's right-arrow train (a passenger cart, a two-section cargo cart and a tipper cart) or a train built by hand.</summary>
     public class CargoTipperTests
     {
         const string ToCargo = "wait 3; tap mcPlay; wait 5; key RightArrow; ";
@@ -12,6 +14,15 @@ namespace Tests
         const string LoadBoth = ToCargo + "wait 11.5; tap clickCatcherCargo; tap craneMc; wait 6; tap clickCatcherCargo; tap craneMc; wait 5; ";
         const string Lever = "down handleMc; move guiref; up; ";
         const string ToTipper = LoadBoth + Lever + "wait 23; ";
+
+        /// <summary>Builds a train by hand in the build level (panel carts: 1 passenger, 2 cargo, 3 big cargo, 4 tipper;
+        /// the train is dragged right for the third slot) and pulls the lever.</summary>
+        static string Depart(string a, string b, string c)
+        {
+            string drop = "down {0}; move {1} 476; up; ";
+            return "wait 3; tap mcPlay; wait 16; " + string.Format(drop, a, 485) + string.Format(drop, b, 110)
+                + "down 860 500; move 1600 500; up; " + string.Format(drop, c, 411) + "wait 3; " + Lever;
+        }
 
         static int Count(string output, string text) { return Regex.Matches(output, Regex.Escape(text)).Count; }
 
@@ -66,11 +77,9 @@ namespace Tests
         [Fact]
         public void BigCargoCartsGiveOneStopEachTheChoiceWrapsAndTheSteeringRideFollows()
         {
-            // Three big-cargo carts built by hand (panel cart 3 dropped on the slots; the train dragged for the third).
-            string drop = "down 3; move {0} 476; up; ";
-            string build = "wait 3; tap mcPlay; wait 16; " + string.Format(drop, 485) + string.Format(drop, 110)
-                + "down 860 500; move 1600 500; up; " + string.Format(drop, 411) + "wait 3; " + Lever;
-            string nine = string.Concat(System.Linq.Enumerable.Repeat("tap clickCatcherCargo; ", 9));
+            // Three big-cargo carts built by hand.
+            string build = Depart("3", "3", "3");
+            string nine = string.Concat(Enumerable.Repeat("tap clickCatcherCargo; ", 9));
             string output = HostRun.Run(build + "wait 22; dump trackpos_ref; dump craneMc; " + nine + "dump craneMc; tap craneMc; wait 9; "
                 + "dump trackpos_ref; tap clickCatcherCargo; tap craneMc; wait 9; dump trackpos_ref; tap clickCatcherCargo; tap craneMc; "
                 + "wait 3; " + Lever + "wait 9; dump locomotive");
@@ -105,23 +114,34 @@ namespace Tests
         }
 
         [Fact]
-        public void TipperIgnoresTapsWhileTheTrainMovesAndEachTipFillsOneLayer()
+        public void TipperSkipsOtherCartsFillsEachTipperCartInTurnAndWaitsForTheLever()
         {
-            string output = HostRun.Run(LoadBoth + Lever + "wait 14; tap clickCatcherTipperMc; wait 8; dump trackpos_ref; dump stopLightMc; dump driveGUI; "
-                + "tap clickCatcherTipperMc; wait 2; dump cargoMc; wait 5; dump FingerTipperMc; tap clickCatcherTipperMc; wait 2; dump cargoMc; "
-                + "dump stopLightMc; wait 5; dump pos_ref");
+            // Tipper, passenger and tipper carts built by hand; a tap while the train drives in is ignored.
+            string tip = "tap clickCatcherTipperMc; wait 2; ";
+            string output = HostRun.Run(Depart("4", "1", "4") + "wait 13; " + tip + "wait 3.5; dump trackpos_ref; dump stopLightMc; dump driveGUI; "
+                + tip + "dump firstCart/cargoMc; " + tip + "dump firstCart/cargoMc; dump trackpos_ref; wait 5; dump trackpos_ref; "
+                + tip + "dump thirdCart/cargoMc; " + tip + "dump thirdCart/cargoMc; " + tip + "dump thirdCart/cargoMc; dump stopLightMc; "
+                + "wait 2; dump driveGUI; dump trackpos_ref; " + Lever + "wait 9");
             string tipper = After(output, "[analytics] Tipper started");
-            Assert.Equal(2, Count(tipper, "[sound] alterTrain"));
-            // The passenger and cargo carts are passed by: the only stop has the tipper cart under the tipper (680 + 750).
-            Assert.Matches(@"trackpos_ref 1/1 - 143[01](\.\d)? 600", tipper);
-            Assert.Contains("stopLightMc 2/4", tipper);
-            Assert.Contains("driveGUI 1/1 - 0 512 visible", tipper);
-            Assert.Contains("cargoMc 11/30 Fill_anim02 0 0 visible\n  contentMc 1/1 - 0 0 visible\n  contenttopMc 1/1 - 0 0 hidden", tipper);
-            Assert.Matches(@"FingerTipperMc \S+ - 720 320 visible", tipper);
-            Assert.Contains("cargoMc 21/30 Click_anim 0 0 visible\n  contentMc 1/1 - 0 0 visible\n  contenttopMc 1/1 - 0 0 visible", tipper);
-            Assert.Contains("stopLightMc 4/4", tipper);
-            // Filled, but the lever is untouched: the train waits.
-            Assert.DoesNotContain("[scene] lvl_passengers", output);
+            Assert.Equal(5, Count(tipper, "[sound] alterTrain"));
+            // Stops with the first cart's origin under pos_ref (680 + 250), moving on, the third cart's stop (680 + 750),
+            // and no move after the filling until the lever is dragged.
+            float[] x = Regex.Matches(tipper, @"trackpos_ref 1/1 - (\S+) 600")
+                .Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(4, x.Length);
+            Assert.InRange(x[0], 930f, 931.5f);
+            Assert.InRange(x[1], 931.5f, 1429f);
+            Assert.InRange(x[2], 1430f, 1431.5f);
+            Assert.Equal(x[2], x[3]);
+            // Each tip fills one layer: two tips for the first tipper cart; the next one's first tap only resets the tipper.
+            string[] cargo = Regex.Matches(tipper, @"cargoMc (\S+) \S+ 0 0 visible\n  contentMc 1/1 - 0 0 (\w+)\n  contenttopMc 1/1 - 0 0 (\w+)")
+                .Select(m => m.Groups[1].Value + " " + m.Groups[2].Value + " " + m.Groups[3].Value).ToArray();
+            Assert.Equal(new[] { "11/30 visible hidden", "21/30 visible visible", "30/30 hidden hidden", "11/30 visible hidden",
+                "21/30 visible visible" }, cargo);
+            Assert.Matches(@"^stopLightMc 2/4[^$]*\nstopLightMc 4/4", tipper.Substring(tipper.IndexOf("stopLightMc")));
+            Assert.Matches(@"driveGUI 1/1 - 0 512 visible[^$]*driveGUI 1/1 - 0 0 visible", tipper);
+            int waited = output.LastIndexOf("\ntrackpos_ref");
+            Assert.True(waited > 0 && output.IndexOf("[scene] lvl_passengers") > waited);
         }
     }
 }

@@ -67,7 +67,9 @@ namespace pumpkin.display
         static void Send(DisplayObject target, string type, bool bubbles)
         {
             MouseEvent e = new MouseEvent(type) { target = target, stageX = Pointer.x, stageY = Pointer.y };
-            for (DisplayObject o = target; o != null; o = bubbles ? o.parent : null) o.dispatchEvent(e);
+            List<DisplayObject> path = new List<DisplayObject>();
+            for (DisplayObject o = target; o != null; o = bubbles ? o.parent : null) path.Add(o);
+            foreach (DisplayObject o in path) o.dispatchEvent(e);
         }
     }
 }
