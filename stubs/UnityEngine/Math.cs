@@ -130,10 +130,6 @@ namespace UnityEngine
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-        public static int RoundToInt(float f) { return (int)Math.Round(f); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp(t, 0, 1); }
     }
 
     /// <summary>Unity's random numbers, seeded the same at every start so runs repeat.</summary>
@@ -150,7 +146,6 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static Color white { get { return new Color(1, 1, 1, 1); } }
     }
 
     public struct Rect

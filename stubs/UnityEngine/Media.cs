@@ -16,7 +16,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1;
-        public float pitch = 1;
         bool playing;
         public bool isPlaying { get { return playing && clip != null && (loop || clip.length > 0); } }
         public void Play()
@@ -27,7 +26,6 @@ namespace UnityEngine
         public void Stop() { playing = false; }
         public void Pause() { playing = false; }
         public void PlayOneShot(AudioClip c) { if (c != null) Engine.Write("[sound] " + c.name); }
-        public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
     }
 
     public class Texture : Object { public int width, height; }
@@ -86,7 +84,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main { get { return GameObject.Find("Main Camera")?.GetComponent<Camera>(); } }
     }
 
     /// <summary>The immediate-mode GUI: it records what OnGUI draws; the host clicks a button by its text.</summary>

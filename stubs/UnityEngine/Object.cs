@@ -120,7 +120,6 @@ namespace UnityEngine
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public static GameObject Find(string name)
         {
@@ -156,7 +155,6 @@ namespace UnityEngine
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public AudioSource audio { get { return gameObject.audio; } }
         public Renderer renderer { get { return gameObject.renderer; } }
-        public Camera camera { get { return gameObject.camera; } }
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public Component GetComponent(string type) { return gameObject.GetComponent(type); }
@@ -197,8 +195,6 @@ namespace UnityEngine
             MethodInfo m = Engine.FindMethod(GetType(), methodName);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-        public void StopCoroutine(string methodName) { coroutines.RemoveAll(c => c.name == methodName); }
-        public void StopAllCoroutines() { coroutines.Clear(); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -207,7 +203,6 @@ namespace UnityEngine
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly string name;
         float resumeAt;
         internal bool done;
         internal int frame = Time.frameCount;
@@ -216,7 +211,6 @@ namespace UnityEngine
         {
             this.owner = owner;
             stack.Push(routine);
-            name = routine.GetType().Name.Split('>')[0].TrimStart('<');
         }
 
         internal void Step()

@@ -23,14 +23,11 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, IPhonePlayer, Android }
-
     public static class Application
     {
         public static int targetFrameRate = -1;
         public static string loadedLevelName { get; internal set; }
         public static bool isPlaying { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static void LoadLevel(string name) { Engine.LoadLevel(name); }
         public static void Quit() { Engine.Write("[quit]"); }
         public static void OpenURL(string url) { Engine.Write("[url] " + url); }
@@ -63,11 +60,9 @@ namespace UnityEngine
             keys.Clear(); keys.UnionWith(nextKeys);
         }
 
-        public static bool GetMouseButton(int b) { return b == 0 && button; }
         public static bool GetMouseButtonDown(int b) { return b == 0 && button && !wasButton; }
         public static bool GetMouseButtonUp(int b) { return b == 0 && !button && wasButton; }
         public static bool GetKey(KeyCode k) { return keys.Contains(k); }
-        public static bool GetKeyDown(KeyCode k) { return keys.Contains(k) && !wasKeys.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return !keys.Contains(k) && wasKeys.Contains(k); }
     }
 
@@ -117,7 +112,6 @@ namespace UnityEngine
                 default: return new TextAsset(File.ReadAllBytes(file)) { name = name };
             }
         }
-        public static Object Load(string path, Type type) { return Load(path); }
         public static void UnloadUnusedAssets() { }
     }
 
@@ -125,7 +119,6 @@ namespace UnityEngine
     {
         public static void Log(object message) { Engine.Write(message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { Log(message); }
-        public static void LogError(object message) { Log(message); }
     }
 
     public class TextAsset : Object

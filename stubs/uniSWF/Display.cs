@@ -138,20 +138,13 @@ namespace pumpkin.display
             if (child != null && child.parent == this) Detach(child);
             return child;
         }
-        public DisplayObject removeChildAt(int index) { return removeChild(getChildAt(index)); }
         public void removeAllChildren() { foreach (DisplayObject c in children.ToArray()) Detach(c); }
         public DisplayObject getChildAt(int index) { return index >= 0 && index < children.Count ? children[index] : null; }
-        public int getChildIndex(DisplayObject child) { return children.IndexOf(child); }
         public void setChildIndex(DisplayObject child, int index)
         {
             if (child.parent != this) return;
             children.Remove(child);
             children.Insert(Math.Max(0, Math.Min(index, children.Count)), child);
-        }
-        public bool contains(DisplayObject child)
-        {
-            for (DisplayObject o = child; o != null; o = o.parent) if (o == this) return true;
-            return false;
         }
         public override DisplayObject getChildByName(string name)
         {

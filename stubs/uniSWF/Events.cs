@@ -17,7 +17,7 @@ namespace pumpkin.events
     public class MouseEvent : CEvent
     {
         public const string MOUSE_DOWN = "mouseDown", MOUSE_UP = "mouseUp", CLICK = "click",
-            MOUSE_ENTER = "mouseEnter", MOUSE_LEAVE = "mouseLeave", MOUSE_MOVE = "mouseMove";
+            MOUSE_ENTER = "mouseEnter", MOUSE_LEAVE = "mouseLeave";
         public float stageX, stageY;
         public MouseEvent(string type) : base(type) { }
     }
@@ -37,8 +37,6 @@ namespace pumpkin.events
             listeners.RemoveAll(l => l.Key == type && l.Value.Equals(listener));
         }
         public void removeAllEventListeners(string type) { listeners.RemoveAll(l => l.Key == type); }
-        public void removeAllEventListeners() { listeners.Clear(); }
-        public bool hasEventListener(string type) { return listeners.Exists(l => l.Key == type); }
 
         /// <summary>Calls this object's listeners for the event, with currentTarget set to this object.</summary>
         public void dispatchEvent(CEvent e)

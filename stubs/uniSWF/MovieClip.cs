@@ -163,8 +163,6 @@ namespace pumpkin.display
         public void gotoAndPlay(string label) { int f = FrameOf(label); if (f > 0) gotoAndPlay(f); }
         public void setFrame(int f) { Enter(f); }
         public void setFrameLabel(string label) { int f = FrameOf(label); if (f > 0) Enter(f); }
-        public void nextFrame() { gotoAndStop(frame + 1); }
-        public void prevFrame() { gotoAndStop(frame - 1); }
         public void addFrameScript(int f, FrameCallback callback) { scripts[f] = callback; }
 
         /// <summary>One timeline frame on: wraps to 1 at the end, or stops on the last frame if not looping.</summary>

@@ -72,7 +72,7 @@ namespace pumpkin.tweener
 
     public class Tweener
     {
-        public enum TransitionType { linear, easeInSine, easeOutSine, easeInOutSine, easeInQuad, easeOutQuad, easeInOutQuad, easeOutBounce }
+        public enum TransitionType { linear, easeInSine, easeOutSine, easeInOutSine, easeOutBounce }
 
         static readonly List<TweenerObj> tweens = new List<TweenerObj>();
 
@@ -121,9 +121,6 @@ namespace pumpkin.tweener
                 case "easeInSine": return 1 - (float)Math.Cos(t * Math.PI / 2);
                 case "easeOutSine": return (float)Math.Sin(t * Math.PI / 2);
                 case "easeInOutSine": return (float)(-(Math.Cos(Math.PI * t) - 1) / 2);
-                case "easeInQuad": return t * t;
-                case "easeOutQuad": return t * (2 - t);
-                case "easeInOutQuad": return t < .5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
                 case "easeOutBounce":
                     if (t < 1 / 2.75f) return 7.5625f * t * t;
                     if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + .75f; }
