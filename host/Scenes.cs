@@ -66,8 +66,8 @@ namespace Host
         static GameObject Template(string name, Type component)
         {
             GameObject go = Engine.Prefab(name);
-            Engine.AddToPrefab(go, typeof(AudioSource));
-            Component c = Engine.AddToPrefab(go, component);
+            go.AddComponent<AudioSource>();
+            Component c = go.AddComponent(component);
             foreach (FieldInfo f in component.GetFields())
                 if (f.FieldType == typeof(AudioClip)) f.SetValue(c, new AudioClip { name = f.Name });
             return go;

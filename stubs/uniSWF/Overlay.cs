@@ -39,9 +39,6 @@ namespace pumpkin.display
             }
         }
 
-        /// <summary>The object that a press at the stage point would reach.</summary>
-        public DisplayObject HitTest(Vector2 point) { return stage.HitTest(point); }
-
         void Mouse()
         {
             DisplayObject target = stage.HitTest(Pointer);
