@@ -132,10 +132,10 @@ namespace UnityEngine
         public static float Cos(float f) { return (float)Math.Cos(f); }
     }
 
-    /// <summary>Unity's random numbers, seeded the same at every start so runs repeat.</summary>
+    /// <summary>Unity's random numbers, seeded differently at every start of the player.</summary>
     public static class Random
     {
-        static System.Random rng = new System.Random(0);
+        static System.Random rng = new System.Random();
         public static void InitState(int seed) { rng = new System.Random(seed); }
         public static float value { get { return (float)rng.NextDouble(); } }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
