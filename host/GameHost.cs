@@ -47,13 +47,14 @@ namespace Host
             Engine.Start(scene);
             Engine.Frame();
             string line;
-            while ((line = input.ReadLine()) != null)
+            while (!Engine.HasQuit && (line = input.ReadLine()) != null)
             {
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 try { Command(line, output); }
                 catch (Exception e) { output.WriteLine("error: " + e.Message); }
             }
+            Engine.Quit();
             output.Flush();
         }
 
@@ -89,6 +90,9 @@ namespace Host
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest);
                     Input.SetKey(key, true); Frames(1);
                     Input.SetKey(key, false); Frames(1);
+                    break;
+                case "pause":
+                    Engine.Pause();
                     break;
                 case "button":
                     GUILayout.pendingClick = rest; Frames(1);

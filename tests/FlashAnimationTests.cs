@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -76,7 +77,9 @@ namespace Tests
             Assert.Equal(0, m[4], 4);
             Assert.Equal(-10, m[5], 4);
 
-            HostRun.Run("", "flashAnimation");
+            Mesh own = null;
+            HostRun.Play(new[] { "flashAnimation" }, (Action)(() => own = MeshOf("mc_walker_ownMesh")));
+            Assert.Null(MeshOf("mc_walker_ownMesh"));   // the end of input quits, and the quit frees the clips' meshes
             Mesh mesh = MeshOf("flashAnimation");
             // quads in queue order: body, upper arm, hand (the arm at (10,8) turned 90 degrees, the hand 24 px down it), the free hat at (-40,40)
             Vector3[] hand = mesh.vertices.Skip(8).Take(4).ToArray();
@@ -88,7 +91,6 @@ namespace Tests
             Assert.Equal(new Vector3(-16, 24, 0), mesh.vertices[14]);
 
             // the own-mesh walker at frame 7: body and the half-transparent hat in its own space
-            Mesh own = MeshOf("mc_walker_ownMesh");
             Assert.Equal(new Vector3(4, 16, 0), own.vertices[4]);
             Assert.Equal(0.5f, own.colors[4].a);
         }
@@ -96,13 +98,15 @@ namespace Tests
         [Fact]
         public void AMeshThatShrinksIsReusedWithItsSpareQuadsCollapsed()
         {
-            HostRun.Run("wait 0.1", "flashAnimation");
-            Mesh mesh = MeshOf("flashAnimation");
-            Assert.Equal(5 * 6, mesh.triangles.Length);
-            int allocated = mesh.vertices.Length;
-            for (int i = 0; i < 6; i++) Engine.Frame();   // the walker passes to frame 7: body and hat, plus the free hat
+            Mesh mesh = null;
+            int allocated = 0;
+            HostRun.Play(new[] { "flashAnimation" }, "wait 0.1", (Action)(() =>
+            {
+                mesh = MeshOf("flashAnimation");
+                Assert.Equal(5 * 6, mesh.triangles.Length);
+                allocated = mesh.vertices.Length;
+            }), "wait 0.1", (Action)(() => Assert.Same(mesh, MeshOf("flashAnimation"))));   // the walker passes to frame 7: body and hat, plus the free hat
 
-            Assert.Same(mesh, MeshOf("flashAnimation"));
             Assert.Equal(3 * 6, mesh.triangles.Length);
             Assert.Equal(allocated, mesh.vertices.Length);
             Assert.All(mesh.vertices.Skip(3 * 4), v => Assert.Equal(Vector3.zero, v));

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -10,31 +12,37 @@ namespace Tests
     {
         public static string Run(string commands, params string[] args)
         {
-            return Run(new StringReader(commands.Replace("; ", "\n")), args);
+            return Play(args, commands);
         }
 
-        /// <summary>As Run, with the random numbers seeded once the start is made, so that runs typed alike draw alike.</summary>
-        public static string RunSeeded(int seed, string commands, params string[] args)
-        {
-            return Run(new SeedingReader(seed, commands.Replace("; ", "\n")), args);
-        }
-
-        static string Run(TextReader input, string[] args)
+        /// <summary>Runs the host with commands and, in between (at a frame boundary), code (Actions) on the running game.</summary>
+        public static string Play(string[] args, params object[] steps)
         {
             StringWriter output = new StringWriter();
-            Host.GameHost.Run(args, input, output);
+            Host.GameHost.Run(args, new Script(steps), output);
             return output.ToString();
         }
 
-        sealed class SeedingReader : StringReader
+        /// <summary>A step that seeds the random numbers, so that runs typed alike draw alike.</summary>
+        public static Action Seed(int seed) { return () => UnityEngine.Random.InitState(seed); }
+
+        sealed class Script : TextReader
         {
-            int? seed;
-            public SeedingReader(int seed, string text) : base(text) { this.seed = seed; }
+            readonly Queue<object> steps = new Queue<object>();
+            public Script(object[] items)
+            {
+                foreach (object o in items)
+                    if (o is string s) foreach (string c in s.Split("; ")) steps.Enqueue(c);
+                    else steps.Enqueue(o);
+            }
             public override string ReadLine()
             {
-                if (seed != null) UnityEngine.Random.InitState(seed.Value);
-                seed = null;
-                return base.ReadLine();
+                while (steps.Count > 0)
+                {
+                    object o = steps.Dequeue();
+                    if (o is Action a) a(); else return (string)o;
+                }
+                return null;
             }
         }
     }

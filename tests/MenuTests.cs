@@ -60,7 +60,15 @@ namespace Tests
             output = HostRun.Run("wait 1; tap mcPlay; key Escape; wait 4; tap mcDialogQuitNo; wait 1");
             Assert.Contains("[scene] lvl_buildTrain", output);
             Assert.DoesNotContain("[quit]", output);
-            Assert.Contains("[quit]", HostRun.Run("wait 1; key Escape; wait 1; tap mcDialogQuitYes"));
+            // Yes quits: nothing typed after it runs.
+            output = HostRun.Run("wait 1; key Escape; wait 1; tap mcDialogQuitYes; wait 1; dump");
+            Assert.EndsWith("[quit]", output.TrimEnd());
+        }
+
+        [Fact]
+        public void GoingToTheBackgroundTellsTheAnalytics()
+        {
+            Assert.Contains("[analytics] app paused", HostRun.Run("wait 2; pause"));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using pumpkin.display;
 using UnityEngine;
@@ -10,27 +9,7 @@ namespace Tests
 {
     public class ObstacleEndTests
     {
-        /// <summary>Host commands, with code run between them (at a frame boundary), e.g. to hand a level its train.</summary>
-        sealed class Script : TextReader
-        {
-            readonly Queue<object> steps;
-            public Script(IEnumerable<object> steps) { this.steps = new Queue<object>(steps); }
-            public override string ReadLine()
-            {
-                while (steps.Count > 0 && steps.Peek() is Action a) { steps.Dequeue(); a(); }
-                return steps.Count > 0 ? (string)steps.Dequeue() : null;
-            }
-        }
-
-        static string Run(string scene, params object[] steps)
-        {
-            StringWriter output = new StringWriter();
-            List<object> lines = new List<object>();
-            foreach (object s in steps)
-                if (s is string text) lines.AddRange(text.Split("; ")); else lines.Add(s);
-            Host.GameHost.Run(new[] { scene }, new Script(lines), output);
-            return output.ToString();
-        }
+        static string Run(string scene, params object[] steps) { return HostRun.Play(new[] { scene }, steps); }
 
         /// <summary>The train as the build level leaves it (locomotive on the given look, three carriages), and the dice set.</summary>
         static Action GiveTrain(int look, int seed) => () =>

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
 using pumpkin.display;
 using Xunit;
@@ -21,32 +19,7 @@ namespace Tests
         static string Part(string name, float x, float y) { return "down " + name + "; move " + (x - 170) + " " + y + "; up"; }
 
         /// <summary>Runs the host with commands and, in between, checks (Actions) on the running game.</summary>
-        static string Play(params object[] steps)
-        {
-            StringWriter output = new StringWriter();
-            Host.GameHost.Run(new string[0], new Script(steps), output);
-            return output.ToString();
-        }
-
-        sealed class Script : TextReader
-        {
-            readonly Queue<object> steps = new Queue<object>();
-            public Script(object[] items)
-            {
-                foreach (object o in items)
-                    if (o is string s) foreach (string c in s.Split("; ")) steps.Enqueue(c);
-                    else steps.Enqueue(o);
-            }
-            public override string ReadLine()
-            {
-                while (steps.Count > 0)
-                {
-                    object o = steps.Dequeue();
-                    if (o is Action a) a(); else return (string)o;
-                }
-                return null;
-            }
-        }
+        static string Play(params object[] steps) { return HostRun.Play(new string[0], steps); }
 
         static int Count(string output, string line) { return Regex.Matches(output, "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count; }
         static DisplayObject Find(string name) { return Host.GameHost.Find(name); }

@@ -65,7 +65,7 @@ namespace Tests
         [Fact]
         public void DrawingARouteToTheFinishDrivesTheTrainThroughAndHandsOverToTheRide()
         {
-            string before = HostRun.RunSeeded(1, ToTopDown + "; dump");
+            string before = HostRun.Play(new string[0], HostRun.Seed(1), ToTopDown + "; dump");
             Assert.Contains("[analytics] TopDown started", before);
             Assert.Equal(2, Frame(before, "start"));
             Assert.Equal(2, Frame(before, "end"));
@@ -74,7 +74,7 @@ namespace Tests
             Assert.True(X(before, "firstCart") < X(before, "locomotive"));
             List<string> route = Route(before);
 
-            string output = HostRun.RunSeeded(1, ToTopDown + "; " + Stroke(route, true) + "; wait 1.5; dump; wait 1.5; dump locomotive; dump firstCart; wait 20");
+            string output = HostRun.Play(new string[0], HostRun.Seed(1), ToTopDown + "; " + Stroke(route, true) + "; wait 1.5; dump; wait 1.5; dump locomotive; dump firstCart; wait 20");
             string accepted = output.Substring(output.IndexOf("[sound] StoplightPress"));
             Assert.Equal(4, Frame(accepted, "stopLightMc"));
             Assert.Contains("clearBtn 1/1 - 1070 725 hidden", accepted);
@@ -93,9 +93,9 @@ namespace Tests
         [Fact]
         public void ARouteThatMissesTheFinishIsNotAcceptedAndClearWipesIt()
         {
-            List<string> route = Route(HostRun.RunSeeded(2, ToTopDown + "; dump"));
+            List<string> route = Route(HostRun.Play(new string[0], HostRun.Seed(2), ToTopDown + "; dump"));
             // Released on the exit cell without leaving it into the finish: the exit cell opens nowhere.
-            string output = HostRun.RunSeeded(2, ToTopDown + "; " + Stroke(route, false) + "; wait 3; dump; tap clearBtn; wait 0.5; dump; "
+            string output = HostRun.Play(new string[0], HostRun.Seed(2), ToTopDown + "; " + Stroke(route, false) + "; wait 3; dump; tap clearBtn; wait 0.5; dump; "
                 + Stroke(route, true) + "; wait 0.5; dump stopLightMc");
             string[] dumps = output.Split("(unnamed) - - 0 0 visible");
             string missed = dumps[1], cleared = dumps[2];

@@ -29,7 +29,7 @@ namespace UnityEngine
         public static string loadedLevelName { get; internal set; }
         public static bool isPlaying { get { return true; } }
         public static void LoadLevel(string name) { Engine.LoadLevel(name); }
-        public static void Quit() { Engine.Write("[quit]"); }
+        public static void Quit() { Engine.Write("[quit]"); Engine.quitRequested = true; }
         public static void OpenURL(string url) { Engine.Write("[url] " + url); }
     }
 
