@@ -120,10 +120,10 @@ namespace Tests
             string tip = "tap clickCatcherTipperMc; wait 2; ";
             string output = HostRun.Run(Depart("4", "1", "4") + "wait 13; " + tip + "wait 3.5; dump trackpos_ref; dump stopLightMc; dump driveGUI; "
                 + tip + "dump firstCart/cargoMc; " + tip + "dump firstCart/cargoMc; dump trackpos_ref; wait 5; dump trackpos_ref; "
-                + tip + "dump thirdCart/cargoMc; " + tip + "dump thirdCart/cargoMc; " + tip + "dump thirdCart/cargoMc; dump stopLightMc; "
+                + tip + "dump thirdCart/cargoMc; " + tip + "dump thirdCart/cargoMc; dump stopLightMc; "
                 + "wait 2; dump driveGUI; dump trackpos_ref; " + Lever + "wait 9");
             string tipper = After(output, "[analytics] Tipper started");
-            Assert.Equal(5, Count(tipper, "[sound] alterTrain"));
+            Assert.Equal(4, Count(tipper, "[sound] alterTrain"));
             // Stops with the first cart's origin under pos_ref (680 + 250), moving on, the third cart's stop (680 + 750),
             // and no move after the filling until the lever is dragged.
             float[] x = Regex.Matches(tipper, @"trackpos_ref 1/1 - (\S+) 600")
@@ -133,11 +133,10 @@ namespace Tests
             Assert.InRange(x[1], 931.5f, 1429f);
             Assert.InRange(x[2], 1430f, 1431.5f);
             Assert.Equal(x[2], x[3]);
-            // Each tip fills one layer: two tips for the first tipper cart; the next one's first tap only resets the tipper.
+            // Each tip fills one layer: two tips for each tipper cart.
             string[] cargo = Regex.Matches(tipper, @"cargoMc (\S+) \S+ 0 0 visible\n  contentMc 1/1 - 0 0 (\w+)\n  contenttopMc 1/1 - 0 0 (\w+)")
                 .Select(m => m.Groups[1].Value + " " + m.Groups[2].Value + " " + m.Groups[3].Value).ToArray();
-            Assert.Equal(new[] { "11/30 visible hidden", "21/30 visible visible", "30/30 hidden hidden", "11/30 visible hidden",
-                "21/30 visible visible" }, cargo);
+            Assert.Equal(new[] { "11/30 visible hidden", "21/30 visible visible", "11/30 visible hidden", "21/30 visible visible" }, cargo);
             Assert.Matches(@"^stopLightMc 2/4[^$]*\nstopLightMc 4/4", tipper.Substring(tipper.IndexOf("stopLightMc")));
             Assert.Matches(@"driveGUI 1/1 - 0 512 visible[^$]*driveGUI 1/1 - 0 0 visible", tipper);
             int waited = output.LastIndexOf("\ntrackpos_ref");

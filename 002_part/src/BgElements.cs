@@ -173,13 +173,10 @@ public class BgElements : MonoBehaviour {
 		MovieClip mc =e.currentTarget as MovieClip;
 		if (mc.name.StartsWith ("sky") && mc.name.EndsWith ("Mc")) 
 		{
-			// This sound plays on every tap; a tap that also restarts the animation plays it a
-			// second time.
 			LevelController.Instance.audio.PlayOneShot(cloudClick);
 			mc.looping =false;
 			if (!mc.isPlaying){
 				mc.gotoAndPlay (1);
-				LevelController.Instance. audio.PlayOneShot(cloudClick);
 				}
 		} 
 		else if (mc.name.StartsWith ("duploTree") && mc.name.EndsWith ("Mc") && !tweening) {
@@ -243,8 +240,7 @@ public class BgElements : MonoBehaviour {
 		// enlarged size.
 		pipSender sender = new pipSender(mc);
 		
-		// Matches "tree", so "duploTree" clips never bounce here.
-		if( mc.name.StartsWith ("tree") && mc.name.EndsWith ("Mc") && !tweening){
+		if( mc.name.StartsWith ("duploTree") && mc.name.EndsWith ("Mc") && !tweening){
 			mc.scaleX =1;
 			mc.scaleY =1;
 			tweening=true;
@@ -296,7 +292,7 @@ public class BgElements : MonoBehaviour {
 		pipSender sender = m as pipSender;
 		MovieClip mc = sender.mc;
 		Tweener.removeTweens(mc);
-		if( mc.name.StartsWith ("tree") && mc.name.EndsWith ("Mc")){
+		if( mc.name.StartsWith ("duploTree") && mc.name.EndsWith ("Mc")){
 			Tweener.addTween(mc, Tweener.Hash("time", .3f, "scaleY", sender.origheight/mc.height*mc.scaleY, "transition", "easeOutSine"));
 			// Only the second tween's completion clears the busy flag; both share the same
 			// duration.

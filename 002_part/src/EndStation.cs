@@ -222,6 +222,8 @@ public class EndStation : MonoBehaviour {
 	    	// same clip.
 	    	GameGlobals.Instance.locomotive = locomotive;
 	    	Destroy(gameObject);
+	    	Destroy(goConfettiShower);
+	    	Destroy(GameObject.Find("goConfettiScrapsHolder"));
 	    	contentHolder.removeAllChildren();	
 	    	Instantiate(LevelController.Instance.steerTrain);
 	    }

@@ -140,8 +140,7 @@ public partial class FlashAnimationManager : TPSpriteManager
                 if( mc1.displayInMovieclip == null )
                 {
                   Debug.LogWarning("FlashMovieclip "+name+" with meshgeneration set to IncludeInParent, has no applicable parent with FlashMovieClip component.");
-                  // Stops processing the remaining included children, not just this one.
-                  break;
+                  continue;
                 }
               }
               if( mc1.displayInMovieclip == mcOwner )
@@ -272,9 +271,7 @@ public partial class FlashAnimationManager : TPSpriteManager
             }else
             {
               s.trans = null;
-              // Reads the world rotation, not localRotation, while a lock writes localRotation;
-              // the two only match when no parent is rotated.
-              s.rotation = -submc.transform.rotation.eulerAngles.z;
+              s.rotation = -submc.transform.localRotation.eulerAngles.z;
             }
             
             if( submc.lockScale )
@@ -318,7 +315,7 @@ public partial class FlashAnimationManager : TPSpriteManager
               {
                 s.trans = null;
                 // Unlike addSubsequence, the rotation is not negated here.
-                s.rotation = fmchild.transform.rotation.eulerAngles.z;
+                s.rotation = fmchild.transform.localRotation.eulerAngles.z;
               }
               if( fmchild.lockScale==true )
               {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 [ExecuteInEditMode]
 public partial class FlashAnimationManager : TPSpriteManager
@@ -49,8 +50,8 @@ public partial class FlashAnimationManager : TPSpriteManager
 		  {
               string texturename = renderer.material.mainTexture.name;
 			  // Drops the last 7 characters of the texture name and appends "texture_hirez"; a
-			  // name shorter than 7 characters makes Substring throw.
-			  texturename = texturename.Substring(0, texturename.Length-7);
+			  // shorter name is kept whole.
+			  if( texturename.Length >= 7 ) texturename = texturename.Substring(0, texturename.Length-7);
 			  texturename = texturename+"texture_hirez";
 			  
 			  Texture t = Resources.Load(texturename) as Texture;
@@ -222,6 +223,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 				if (mc.meshGeneration == FlashMovieClip.eMeshGenerationType.includeInParent) continue;
 				if (mc.meshGeneration != FlashMovieClip.eMeshGenerationType.none) continue;
 				if( mc.myseq==null ) mc.setMySequence(getSequence(mc.movieclipname));
+				if( mc.myseq==null ) continue;
 				mc.disableAllDisableableSprites();
 				mc.myseq.setFrame((int)mc.curFrame);				//get the animation to update its parameters to the frame we want
 				mc.myseq.includeChildren = mc.includeChildMovieclips;											
@@ -293,6 +295,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 				if (mc.meshGeneration == FlashMovieClip.eMeshGenerationType.ownMesh) continue;
 				if (mc.meshGeneration == FlashMovieClip.eMeshGenerationType.includeInParent) continue;
 				if( mc.myseq==null ) mc.setMySequence(getSequence(mc.movieclipname));
+				if( mc.myseq==null ) continue;
 				if (mc.mcparent != null) continue;
 				mc.disableAllDisableableSprites();
 			  	mc.myseq.setFrame((int)mc.curFrame);				//get the animation to update its parameters to the frame we want
@@ -474,7 +477,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 						animSprite.instanceName = thissprite.Attributes["instancename"].Value;
 						animSprite.info = getSpriteInfo(name);
 						animSprite.infoName = name;
-						animSprite.alpha = float.Parse(thissprite.Attributes["alpha"].Value);
+						animSprite.alpha = float.Parse(thissprite.Attributes["alpha"].Value, CultureInfo.InvariantCulture);
 					}
 					else if( thissprite.Name == "refpoint" )
 					{
@@ -483,15 +486,15 @@ public partial class FlashAnimationManager : TPSpriteManager
 						animSprite.info = null;
 					}
 					
-					animSprite.position.x = float.Parse(thissprite.Attributes["posx"].Value);
+					animSprite.position.x = float.Parse(thissprite.Attributes["posx"].Value, CultureInfo.InvariantCulture);
 					// Y is negated because the source format's y axis points down while Unity's
 					// points up.
-					animSprite.position.y = -float.Parse(thissprite.Attributes["posy"].Value);
-					animSprite.rotation = float.Parse(thissprite.Attributes["angle"].Value);
-					animSprite.scale.x = float.Parse(thissprite.Attributes["scalex"].Value);
-					animSprite.scale.y = float.Parse(thissprite.Attributes["scaley"].Value);
-					animSprite.skew.x = float.Parse(thissprite.Attributes["skewx"].Value);
-					animSprite.skew.y = float.Parse(thissprite.Attributes["skewy"].Value);
+					animSprite.position.y = -float.Parse(thissprite.Attributes["posy"].Value, CultureInfo.InvariantCulture);
+					animSprite.rotation = float.Parse(thissprite.Attributes["angle"].Value, CultureInfo.InvariantCulture);
+					animSprite.scale.x = float.Parse(thissprite.Attributes["scalex"].Value, CultureInfo.InvariantCulture);
+					animSprite.scale.y = float.Parse(thissprite.Attributes["scaley"].Value, CultureInfo.InvariantCulture);
+					animSprite.skew.x = float.Parse(thissprite.Attributes["skewx"].Value, CultureInfo.InvariantCulture);
+					animSprite.skew.y = float.Parse(thissprite.Attributes["skewy"].Value, CultureInfo.InvariantCulture);
 					// Every element, including refpoints and subsequences, must carry these
 					// transform attributes, or the null Attributes lookup throws.
 					animSprite.z = int.Parse(thissprite.Attributes["z"].Value);
@@ -686,8 +689,9 @@ public partial class FlashAnimationManager : TPSpriteManager
 		}
 		
 		// The list is swapped only after a full parse, so a read that throws leaves the previous
-		// sequences in place.
+		// sequences in place. Clips drop their cached sequences, which are now stale.
 		sequences = tmpSequences;
+		foreach( FlashMovieClip fmc in getSortedScenetreeList() ) fmc.myseq = null;
 	   
 		// assign subsequences to their sprites
 		foreach( TPSpriteManager.TPSprite s1 in subsequenceSprites )
@@ -759,11 +763,10 @@ public partial class FlashAnimationManager : TPSpriteManager
 		{
 			foreach( FlashAnimationFrame frame in seq.frames )
 			{
-				// Labels of the form "sound_name" or "soundevent_name" produce "name". A label of
-				// just "sound" with no underscore makes parts[1] throw, and any text after a
-				// second underscore is dropped.
+				// Labels of the form "sound_name" or "soundevent_name" produce "name"; any text
+				// after a second underscore is dropped.
 				string[] parts = frame.label.Split('_');
-				if( parts[0] == "sound" || parts[0] == "soundevent" )
+				if( (parts[0] == "sound" || parts[0] == "soundevent") && parts.Length > 1 )
 				{
 					soundEventsList.Add(parts[1]);
 				}

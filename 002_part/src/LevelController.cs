@@ -146,6 +146,7 @@ public class LevelController : MonoBehaviour {
 	}
 
 	void Update(){
+		if(quitMc == null) return;
 		// The dialog plays until it reaches the label it was asked for. When the "off" animation
 		// wraps back to frame 1 it is hidden and reset to idle.
 		if(quitMc.currentLabel != quitLabel){
@@ -157,9 +158,9 @@ public class LevelController : MonoBehaviour {
 				quitLabel = "turd";
 			}
 		}
-		// GetKey stays true on every frame the key is held. showQuitMenu ignores calls while the
-		// dialog is visible and playing, which keeps a held key from toggling it over and over.
-		if(Input.GetKey(KeyCode.Escape)){
+		// GetKeyDown is true only on the frame the key goes down, so a held key toggles the dialog
+		// once.
+		if(Input.GetKeyDown(KeyCode.Escape)){
 			addQuitMenu();
 			showQuitMenu(true);
 		}

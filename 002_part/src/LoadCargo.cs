@@ -597,6 +597,7 @@ public class LoadCargo : MonoBehaviour
 			
 			crane.play();
 			chooseCargo = false;
+			cargoClicked = false;
 		}
 	}
 	

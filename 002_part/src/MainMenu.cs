@@ -87,7 +87,7 @@ public class MainMenu : MonoBehaviour {
 		// children.
 		StartCoroutine(bgClickListener());
 		 
-		// canClick is set here but never read in this class.
+		// Cleared by the first play release, so a second one starts no second outro.
 		canClick = true;
 		
         ELNERENAnalytics.LogEvent("MainMenu started");
@@ -129,6 +129,7 @@ public class MainMenu : MonoBehaviour {
 	
 	void onPlayUp(CEvent e) {
 		
+		if(!canClick) return;
 		// While the cross-promotion overlay is active, the press is ignored; otherwise the overlay
 		// is hidden before leaving.
 		if(LevelController.Instance.crossPromotionInstantiated){
@@ -141,6 +142,7 @@ public class MainMenu : MonoBehaviour {
 		MovieClip target = e.currentTarget as MovieClip;
 		target.gotoAndStop(2);
 		
+		canClick = false;
 		StartCoroutine(btnTween());
 	}
 	

@@ -512,12 +512,6 @@ public class Obstacle : MonoBehaviour {
 					audio.volume = speedGUI.getSpeed() / 500;
 				}
 				
-				if(!audio.isPlaying) {
-					audio.clip = trainRunning;
-					audio.Play();
-					audio.loop = true;
-				}
-				
 				if(distTraveled < 250) {
 					if(!sound2Running && !audio.isPlaying) {
 						audio.Stop();
@@ -531,6 +525,12 @@ public class Obstacle : MonoBehaviour {
 						audio.Play ();
 						sound1Running = true;
 					}
+				}
+				
+				if(!audio.isPlaying) {
+					audio.clip = trainRunning;
+					audio.Play();
+					audio.loop = true;
 				}
 				
 				// oldPos is updated in rotateWheels after this, so the difference here is this

@@ -289,7 +289,7 @@ public class Passengers : MonoBehaviour
 					deltaX = lsCarts[0].mcCart.width;
 				}
 				else if (lsCarts[2].mcCart.getCurrentFrame() == 1){
-					deltaX = -lsCarts[0].mcCart.width;
+					deltaX = -lsCarts[2].mcCart.width;
 				}
 			}
 			if (deltaX != 0){
@@ -894,16 +894,16 @@ public class Passengers : MonoBehaviour
 						// 0.5.
 						audio.volume = speedGUI.getSpeed()/500;
 					}
-					if (!audio.isPlaying) {
-						audio.clip = trainRunning;
-						audio.Play();
-						audio.loop = true;
-						}
 					if (distTraveled < 250*scale && !sound2Running && !audio.isPlaying) {
 					    audio.Stop();
 					    audio.PlayOneShot(trainStart);
 						sound2Running=true;
 					}
+					if (!audio.isPlaying) {
+						audio.clip = trainRunning;
+						audio.Play();
+						audio.loop = true;
+						}
 					// This runs before rotateWheels updates oldPos, so it measures this frame's
 					// movement.
 					distTraveled += track.x-oldPos;
@@ -1173,7 +1173,7 @@ public class Passengers : MonoBehaviour
 		
 			
 			float distanceClickToTicket = Vector2.Distance(ticketHandPos, handPos);
-			float distanceY = Math.Abs(ticketHandPos.x - handPos.x);
+			float distanceY = Math.Abs(ticketHandPos.y - handPos.y);
 			
 			// The frame is the distance measured in ninths of the start distance, capped at 9. The
 			// animation frame counts back from the last move frame, so a closer hand shows a frame
@@ -1528,7 +1528,7 @@ public class Passengers : MonoBehaviour
 					lsPassengers[_passengerIdx].mcPassenger.gotoAndStop(lsPassengers[_passengerIdx].mcPassenger.currentFrame-1);
 					lsPassengers[_passengerIdx].passengerState = ePassengerState.ticketCheck;
 					StartCoroutine(punchTicketScene(_passengerIdx));
-					yield return null;
+					yield break;
 				}else{
 					lsPassengers[_passengerIdx].passengerState = ePassengerState.idleQueue;
 				}

@@ -259,7 +259,7 @@ public class SpeedGUI : MonoBehaviour
 			// move the horn.
 			if (horn.y < origHornPos)
 				horn.y = origHornPos;
-			else if (horn.y > stage.stageHeight * 0.3f / scale - 10)
+			else if (horn.y > stage.stageHeight * 0.3f / scale)
 				horn.y = stage.stageHeight * 0.3f / scale;
 			else if (driveGUI.mouseY - mouseStartPos >= 0)
 				horn.y = driveGUI.mouseY - (mouseStartPos - origHornPos);

@@ -275,15 +275,13 @@ public class Tipper : MonoBehaviour {
 			}else if(tipper.currentLabel == "stop"){
 				tipper.stop();
 				tipperClicked = false;
-				// After the second tip the next cart is looked up and timesTipped is set to 0. The
-				// else branch does not run for that tap, and the next tap on the new cart makes it
-				// 1.
+				// After the second tip the next cart is looked up, and the tipper is reset for its
+				// first tip.
 				if (timesTipped >= 2) {
 					currentCartPos++;
 					nextCargoPos(currentCartPos);
-					// Setting timesTipped to 0 here relies on the following stop to raise it to 1
-					// before the next fill reads it.
-					timesTipped = 0;
+					timesTipped = 1;
+					tipper.setFrameLabel("start");
 				}else{
 					timesTipped++;
 					//reset tipper

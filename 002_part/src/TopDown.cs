@@ -424,9 +424,9 @@ public class TopDown : MonoBehaviour
 	/// </summary>
 	private void resetChallenge(CEvent e)
 	{
-		clearTrackLayout();
 		if(!this.cleared && !this.enteringScene)
 		{
+			clearTrackLayout();
 			for(int i = 0; i < this.gridHolder.numChildren; i++)
 			{
 				MovieClip temp = gridHolder.getChildAt(i) as MovieClip;
@@ -1545,10 +1545,9 @@ public class TopDown : MonoBehaviour
 						continue;
 					}
 						
-					// This tests currentIndex, not i, for the bottom-row wrap. The neighbour at
-					// i+1 is the cell below, and the tile is turned to face it (270, entered from
-					// the bottom).
-					if(i + 1 <= this.gridHolder.numChildren - 2 && (this.currentIndex + 1) % 4 != 0)
+					// The neighbour at i+1 is the cell below, unless i is on the bottom row, and the
+					// tile is turned to face it (270, entered from the bottom).
+					if(i + 1 <= this.gridHolder.numChildren - 2 && (i + 1) % 4 != 0)
 					{
 						MovieClip nextpos1 = this.gridHolder.getChildAt(i + 1) as MovieClip;
 						for(int j = 0; j < this.checkedRoute.Length; j++)
@@ -2465,6 +2464,7 @@ public class TopDown : MonoBehaviour
 	{
 		// Fades the music by 0.5 per second once the locomotive is within one tile of the exit
 		// point and raises it by the same rate before that, capped near 0.5.
+		tempPos[0] = this.contentHolder.localToGlobal(new Vector2(this.train[0].x, this.train[0].y));
 		if(tempPos[0].x >= this.endTempPos.x - this.startTrack.width)
 		{
 			if(music[1].volume > 0.0)

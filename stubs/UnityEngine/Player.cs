@@ -62,7 +62,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int b) { return b == 0 && button && !wasButton; }
         public static bool GetMouseButtonUp(int b) { return b == 0 && !button && wasButton; }
-        public static bool GetKey(KeyCode k) { return keys.Contains(k); }
+        public static bool GetKeyDown(KeyCode k) { return keys.Contains(k) && !wasKeys.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return !keys.Contains(k) && wasKeys.Contains(k); }
     }
 
