@@ -111,5 +111,46 @@ namespace Tests
             Assert.Equal(allocated, mesh.vertices.Length);
             Assert.All(mesh.vertices.Skip(3 * 4), v => Assert.Equal(Vector3.zero, v));
         }
+    
+
+        [Fact]
+        public void ANestedClipFreedFromTheRotationLockTurnsByItsOwnAngleAndAClipWithNoSequenceIsSkipped()
+        {
+            float[] handDistances = null;
+            HostRun.Play(new[] { "flashAnimation" }, (Action)(() =>
+            {
+                FlashAnimationManager manager = Manager("flashAnimation");
+                FlashMovieClip walker = manager.movieClips[0];
+                walker.playing = false;
+                // the arm as a scene-tree child of a turned walker, at the frames' own angle (90 clockwise)
+                FlashMovieClip arm = manager.createMovieClip("arm");
+                arm.instanceName = "arm";
+                arm.lockRotation = false;
+                arm.transform.parent = walker.transform;
+                arm.enabled = false;
+                arm.enabled = true;
+                walker.transform.localRotation = Quaternion.Euler(0, 0, 30);
+                arm.transform.localRotation = Quaternion.Euler(0, 0, -90);
+                manager.createMovieClip("nosuch");
+            }), "wait 0.1", (Action)(() =>
+            {
+                Mesh mesh = MeshOf("flashAnimation");
+                Assert.Equal(4 * 6, mesh.triangles.Length);   // body, upper arm, hand and the free hat: drawing goes on
+                handDistances = mesh.vertices.Skip(8).Take(4).Select(v => (float)System.Math.Round(v.magnitude, 2)).ToArray();
+            }));
+            // the hand lies where the frames put it in the walker, only turned with the walker
+            Assert.Equal(new[] { new Vector2(-14, -8), new Vector2(-14, -16), new Vector2(-22, -16), new Vector2(-22, -8) }
+                .Select(v => (float)System.Math.Round(v.magnitude, 2)), handDistances);
+        }
+
+        [Fact]
+        public void AnimationDataReadsTheSameWhereTheDecimalSeparatorIsAComma()
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { HostRun.Run("", "flashAnimation"); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(0.5f, Manager("flashAnimation").getSequence("walker").frames[4].sprites.Single(s => s.instanceName == "hat").alpha);
+        }
     }
 }

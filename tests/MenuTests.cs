@@ -63,6 +63,10 @@ namespace Tests
             // Yes quits: nothing typed after it runs.
             output = HostRun.Run("wait 1; key Escape; wait 1; tap mcDialogQuitYes; wait 1; dump");
             Assert.EndsWith("[quit]", output.TrimEnd());
+            // A held back key opens the dialog once, and it stays open.
+            output = HostRun.Play(new string[0], "wait 1", (System.Action)(() => Input.SetKey(KeyCode.Escape, true)), "wait 3");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "showing Quit!"));
+            Assert.True(LevelController.Instance.showingQuitMenu());
         }
 
         [Fact]
@@ -86,6 +90,7 @@ namespace Tests
             Assert.Contains("[sound] bg_sheep", output);
             Assert.Contains("[sound] bg_chicken", output);
             Assert.Equal("click", ((MovieClip)Host.GameHost.Find("duploTree1Mc")).currentLabel);
+            Assert.True(((MovieClip)Host.GameHost.Find("duploTree1Mc")).scaleX > 1, "the tree bounces");
             Assert.Equal("click", ((MovieClip)Host.GameHost.Find("dyrSheepMc")).currentLabel);
             Assert.True(((MovieClip)Host.GameHost.Find("crainMc")).isPlaying);
         }
