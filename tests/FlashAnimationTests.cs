@@ -111,7 +111,6 @@ namespace Tests
             Assert.Equal(allocated, mesh.vertices.Length);
             Assert.All(mesh.vertices.Skip(3 * 4), v => Assert.Equal(Vector3.zero, v));
         }
-    
 
         [Fact]
         public void ANestedClipFreedFromTheRotationLockTurnsByItsOwnAngleAndAClipWithNoSequenceIsSkipped()
