@@ -201,7 +201,7 @@ public class BuildBridge : MonoBehaviour
 		StartCoroutine(loadGUI());
 		
 		this.gameObject.AddComponent("BgElements");
-		bgElements = this.GetComponent<BgElements>() as BgElements;
+		bgElements = this.GetComponent<BgElements>();
 		
 		StartCoroutine(bgClickListener());
 		
