@@ -397,9 +397,7 @@ public class BuildBridge : MonoBehaviour
 		// global mouse release, so a fast drag that leaves the part still ends.
 		if(canClick)
 		{
-			MovieClip m = e.currentTarget as MovieClip;
-			
-			buttonStopMove(m);
+			buttonStopMove(e.currentTarget as MovieClip);
 		}
 	}
 	
