@@ -210,7 +210,7 @@ public class Obstacle : MonoBehaviour {
 		yield return new WaitForSeconds(0.01f);
 		contentHolder = LevelController.Instance.contentHolder;
 		
-		speedGUI = ((GameObject)GameObject.Find("speedGUI(Clone)")).GetComponent("SpeedGUI") as SpeedGUI;
+		speedGUI = GameObject.Find("speedGUI(Clone)").GetComponent("SpeedGUI") as SpeedGUI;
 		speedGUI.slideDown();
 		speedGUI.setSpeedBtnPos(GameGlobals.instance.speedControlPos);
 		speedGUI.setSpeedBtnRotation(GameGlobals.instance.speedControlRotation);
