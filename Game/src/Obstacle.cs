@@ -221,8 +221,8 @@ public class Obstacle : MonoBehaviour {
 		// Deferred a frame so BgElements, added in Start, can be fetched before its finders run.
 		yield return new WaitForSeconds(0.01f);
 		
-		MovieClip temp = obstacles.getChildByName( "bgMc" ) as MovieClip;
-		bgElements.findCloudMcs(temp);
+		MovieClip bg = obstacles.getChildByName( "bgMc" ) as MovieClip;
+		bgElements.findCloudMcs(bg);
 		
 		MovieClip midBg = obstacles.getChildByName( "midBgMc" ) as MovieClip;
 		bgElements.findTreeMCs(midBg);
