@@ -16,7 +16,7 @@ public class ConfettiShower : MonoBehaviour
 	private int 						MAX_NB_SCRAPS = 250;
 	private float 						scrapDelay = 0.02f;
 	private int 						nbScraps;
-	private float 						lastScrapTime;
+	private float 						timeSinceLastScrap;
 	public float 						stopTime;
 	public float 						STOP_DURATION;
 	public int 							state;
@@ -28,7 +28,7 @@ public class ConfettiShower : MonoBehaviour
 		STOP_DURATION = 3;
 		
 		nbScraps = 0;
-		lastScrapTime = 0;
+		timeSinceLastScrap = 0;
 	}
 	
 	
@@ -38,13 +38,13 @@ public class ConfettiShower : MonoBehaviour
 		{
 			float delta = Time.deltaTime;	
 			
-			lastScrapTime += delta;
-			if (lastScrapTime >= scrapDelay)
+			timeSinceLastScrap += delta;
+			if (timeSinceLastScrap >= scrapDelay)
 			{
 				// This resets to zero instead of subtracting, so at most one piece spawns per
 				// frame. At 0.02 s a piece, all 250 take about 5 seconds at 50 fps or more, and
 				// longer on slower frames.
-				lastScrapTime = 0;
+				timeSinceLastScrap = 0;
 				// This cycles through McConfetti0 to McConfetti4.
 				spawnScrap(nbScraps % 5);
 				nbScraps++;
