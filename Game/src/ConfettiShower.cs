@@ -36,9 +36,7 @@ public class ConfettiShower : MonoBehaviour
 	{
 		if (state == 1)
 		{
-			float delta = Time.deltaTime;	
-			
-			timeSinceLastScrap += delta;
+			timeSinceLastScrap += Time.deltaTime;
 			if (timeSinceLastScrap >= scrapDelay)
 			{
 				// This resets to zero instead of subtracting, so at most one piece spawns per
