@@ -238,7 +238,7 @@ public class BgElements : MonoBehaviour {
 		
 		// Size is captured before the scale is reset below, so a tap mid-bounce records the
 		// enlarged size.
-		pipSender sender = new pipSender(mc);
+		OrigSize sender = new OrigSize(mc);
 		
 		if( mc.name.StartsWith ("duploTree") && mc.name.EndsWith ("Mc") && !tweening){
 			mc.scaleX =1;
@@ -273,11 +273,11 @@ public class BgElements : MonoBehaviour {
 	 * sizes handled by teh same code
 	 *
 	 */
-	class pipSender{
+	class OrigSize{
 		public MovieClip mc;
 		public float origWidth;
 		public float origheight;
-		public pipSender(MovieClip _mc){
+		public OrigSize(MovieClip _mc){
 			this.mc =_mc;
 			origWidth = _mc.width;
 			origheight = _mc.height;
@@ -289,7 +289,7 @@ public class BgElements : MonoBehaviour {
 	/// </summary>
 	void bgBackToNormal(object m){
 		
-		pipSender sender = m as pipSender;
+		OrigSize sender = m as OrigSize;
 		MovieClip mc = sender.mc;
 		Tweener.removeTweens(mc);
 		if( mc.name.StartsWith ("duploTree") && mc.name.EndsWith ("Mc")){
