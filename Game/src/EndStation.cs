@@ -131,8 +131,8 @@ public class EndStation : MonoBehaviour {
     {
     	yield return new WaitForSeconds(0.01f);
     	
-    	MovieClip temp = endStation.getChildByName("bgMc") as MovieClip;
-    	bgElements.findCloudMcs(temp);
+    	MovieClip bg = endStation.getChildByName("bgMc") as MovieClip;
+    	bgElements.findCloudMcs(bg);
     	MovieClip front = endStation.getChildByName("forgroundMc") as MovieClip;
     	MovieClip midBg = endStation.getChildByName("midBgMc") as MovieClip;
     	bgElements.findFlowersMCs(front);

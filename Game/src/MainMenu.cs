@@ -95,10 +95,10 @@ public class MainMenu : MonoBehaviour {
 	
 	IEnumerator bgClickListener(){
 		yield return new WaitForSeconds(0.5f);
-		MovieClip temp = menu.getChildByName("bgMc") as MovieClip;
+		MovieClip bgMc = menu.getChildByName("bgMc") as MovieClip;
 		MovieClip midBg = menu.getChildByName("midBgMc") as MovieClip;
 		
-		bgElements.findCloudMcs(temp);
+		bgElements.findCloudMcs(bgMc);
 		bgElements.findTreeMCs(midBg);		
 	}
 	
