@@ -615,11 +615,11 @@ public class Passengers : MonoBehaviour
 			
 			if (mcCart.mouseX>0){ // right
 				if (!lsCarts[cartIdx].frontCompartmentVacant && !lsCarts[cartIdx].frontPlacedOnThisStation){
-					MovieClip mcFrontCompartment = lsCarts[cartIdx].mcFrontCompartment.getChildByName("passagersMc") as MovieClip;
+					MovieClip mcFrontCompartmentPassenger = lsCarts[cartIdx].mcFrontCompartment.getChildByName("passagersMc") as MovieClip;
 					// The seat clip's frame number minus one indexes passengerMcs, which mirrors
 					// passengerNameToFrameNumber.
-					MovieClip mcPassenger = mcFrontCompartment.getChildByName(passengerMcs[mcFrontCompartment.getCurrentFrame()-1]) as MovieClip;
-					mcFrontCompartment.visible = false;
+					MovieClip mcPassenger = mcFrontCompartmentPassenger.getChildByName(passengerMcs[mcFrontCompartmentPassenger.getCurrentFrame()-1]) as MovieClip;
+					mcFrontCompartmentPassenger.visible = false;
 					lsCarts[cartIdx].frontCompartmentVacant = true;
 					
 					// The seat clip is hidden and the passenger clip with the same name in the
@@ -632,9 +632,9 @@ public class Passengers : MonoBehaviour
 				
 			}else{ // left
 				if (!lsCarts[cartIdx].backCompartmentVacant && !lsCarts[cartIdx].backPlacedOnThisStation){
-					MovieClip mcBackCompartment = lsCarts[cartIdx].mcBackCompartment.getChildByName("passagersMc") as MovieClip;
-					MovieClip mcPassenger = mcBackCompartment.getChildByName(passengerMcs[mcBackCompartment.getCurrentFrame()-1]) as MovieClip;
-					mcBackCompartment.visible = false;	
+					MovieClip mcBackCompartmentPassenger = lsCarts[cartIdx].mcBackCompartment.getChildByName("passagersMc") as MovieClip;
+					MovieClip mcPassenger = mcBackCompartmentPassenger.getChildByName(passengerMcs[mcBackCompartmentPassenger.getCurrentFrame()-1]) as MovieClip;
+					mcBackCompartmentPassenger.visible = false;	
 					lsCarts[cartIdx].backCompartmentVacant = true;
 
 					removePassenger = passengerScene.getChildByName(mcPassenger.name) as MovieClip;
