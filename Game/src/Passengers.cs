@@ -230,8 +230,7 @@ public class Passengers : MonoBehaviour
 			// System.Random.Next takes an exclusive upper bound. For example, start 100 and end
 			// 400 give an x in 100..399.
 			int randomX = rnd.Next((int)mcStart.x,(int)mcEnd.x) ;
-			float randX = (float)randomX;
-			lsDynamicHelphandsPos[2].Set(randX,mcStart.y);
+			lsDynamicHelphandsPos[2].Set(randomX,mcStart.y);
 			
 			StartCoroutine(helphandController());
 			
@@ -688,8 +687,7 @@ public class Passengers : MonoBehaviour
 				{
 					System.Random rnd = new System.Random();
 					int randomX = rnd.Next((int)(platformStartEnds[GameGlobals.Instance.passengerStationNumber-1]),(int)(platformStartEnds[GameGlobals.Instance.passengerStationNumber+2])) ;
-					float randX = (float)randomX;
-					removePassenger.x = randX;
+					removePassenger.x = randomX;
 				}
 				
 				MovieClip mcStart = passengerScene.getChildByName("pos_ref_Station_Start") as MovieClip;
