@@ -448,13 +448,13 @@ public class TopDown : MonoBehaviour
 				checkedRoute[i].name = "null";
 			}
 			
-			Vector2 temp1 = this.gridHolder.localToGlobal(new Vector2(this.startTrack.x, this.startTrack.y));
+			Vector2 startGlobalPos = this.gridHolder.localToGlobal(new Vector2(this.startTrack.x, this.startTrack.y));
 
 			
 			// The exit point here is a third of the stage width, in unscaled units, right of the
 			// end tile, unlike the half stage width used in Start.
 			this.endTempPos = this.gridHolder.localToGlobal(new Vector2(this.endTrack.x + (stage.stageWidth / 3f) / scale, this.endTrack.y));
-			this.trackTempPos2 = this.contentHolder.globalToLocal(new Vector2(temp1.x, temp1.y));
+			this.trackTempPos2 = this.contentHolder.globalToLocal(new Vector2(startGlobalPos.x, startGlobalPos.y));
 			// trackTempPos2 is the start tile in contentHolder space. The locomotive is put a
 			// quarter tile right of it, which already passes the drive-in limits checked in
 			// Update.
@@ -548,12 +548,12 @@ public class TopDown : MonoBehaviour
 		endTrack.mouseChildrenEnabled = false;
 		startTrack.gotoAndStop(2);
 		startTrack.stopAll();
-		MovieClip startaniObj = startTrack.getChildByName("straightMc") as MovieClip;
-		startaniObj.setFrameLabel("stop");
+		MovieClip straightMc = startTrack.getChildByName("straightMc") as MovieClip;
+		straightMc.setFrameLabel("stop");
 		endTrack.gotoAndStop(2);
 		endTrack.stopAll();
-		startaniObj = endTrack.getChildByName("straightMc") as MovieClip;
-		startaniObj.setFrameLabel("stop");
+		straightMc = endTrack.getChildByName("straightMc") as MovieClip;
+		straightMc.setFrameLabel("stop");
 		
 		startTrack.name = "start";
 		endTrack.name = "end";
@@ -612,11 +612,11 @@ public class TopDown : MonoBehaviour
 		endTrack2.gotoAndStop(2);
 		startTrack2.stopAll();
 		endTrack2.stopAll();
-		startaniObj = startTrack2.getChildByName("straightMc") as MovieClip;
-		startaniObj.setFrameLabel("stop");
+		straightMc = startTrack2.getChildByName("straightMc") as MovieClip;
+		straightMc.setFrameLabel("stop");
 		
-		startaniObj = endTrack2.getChildByName("straightMc") as MovieClip;
-		startaniObj.setFrameLabel("stop");
+		straightMc = endTrack2.getChildByName("straightMc") as MovieClip;
+		straightMc.setFrameLabel("stop");
 		
 		this.gridHolder.addChild(startTrack2);
 		this.gridHolder.addChild(endTrack2);
@@ -1523,24 +1523,24 @@ public class TopDown : MonoBehaviour
 		if(!this.lockGrid)
 		{
 			audio.PlayOneShot(this.alterTrain);
-			MovieClip temp2 = e.currentTarget as MovieClip;
-			this.oldrotation = temp2.rotation;
+			MovieClip clickedTile = e.currentTarget as MovieClip;
+			this.oldrotation = clickedTile.rotation;
 				
 			bool goalCheck = false;
 			bool rotationCheck = false;
 			for(int i = 0; i < this.gridHolder.numChildren; i++)
 			{
-				if(this.gridHolder.getChildAt(i).name == temp2.name){
+				if(this.gridHolder.getChildAt(i).name == clickedTile.name){
 				
 					// Start cells are indices 0, 1 and 2 for startType 1, 2 and 3; the train
 					// enters them from the left, so they use rotation 0.
 					if(i == 0 && startType == 1 || i == 1 && startType == 2 || i == 2 && startType == 3){
-						temp2.rotation = 0;
+						clickedTile.rotation = 0;
 						rotationCheck = false;
 						this.enteredLeft = true;
 						rotationCheck = true;
-						if(temp2.getCurrentFrame() == 1){
-							temp2.gotoAndStop(10);
+						if(clickedTile.getCurrentFrame() == 1){
+							clickedTile.gotoAndStop(10);
 						}
 						continue;
 					}
@@ -1565,68 +1565,68 @@ public class TopDown : MonoBehaviour
 								{
 									if(nextpos1.rotation == 90)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 270;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 270;
 										enteredTop = false;
 										enteredBot = true;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos1.rotation == 180)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 270;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 270;
 										enteredTop = false;
 										enteredBot = true;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos1.getCurrentFrame() == 2 || nextpos1.getCurrentFrame() == 11)
 								{
 									if(nextpos1.rotation == 90)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 270;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 270;
 										enteredTop = false;
 										enteredBot = true;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos1.rotation == 270)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 0;
-										temp2.rotation = 270;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 270;
 										enteredTop = false;
 										enteredBot = true;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos1.getCurrentFrame() == 3 || nextpos1.getCurrentFrame() == 12)
 								{
-									temp2.rotation = 0;
-									temp2.rotation = 270;
+									clickedTile.rotation = 0;
+									clickedTile.rotation = 270;
 									enteredTop = false;
 									enteredBot = true;
 									enteredLeft = false;
 									enteredRight = false;
 									rotationCheck = true;
-									if(temp2.getCurrentFrame() == 1){
-										temp2.gotoAndStop(10);
+									if(clickedTile.getCurrentFrame() == 1){
+										clickedTile.gotoAndStop(10);
 									}
 								}
 							}
@@ -1651,67 +1651,67 @@ public class TopDown : MonoBehaviour
 								{
 									if(nextpos2.rotation == 0)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 90;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 90;
 										enteredTop = true;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos2.rotation == 270)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 90;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 90;
 										enteredTop = true;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos2.getCurrentFrame() == 2 || nextpos2.getCurrentFrame() == 11)
 								{
 									if(nextpos2.rotation == 90)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 90;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 90;
 										enteredTop = true;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos2.rotation == 270)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 90;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 90;
 										enteredTop = true;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos2.getCurrentFrame() == 3 || nextpos2.getCurrentFrame() == 12)
 								{
-									temp2.rotation = 0;
-									temp2.rotation = 90;
+									clickedTile.rotation = 0;
+									clickedTile.rotation = 90;
 									enteredTop = true;
 									enteredBot = false;
 									enteredLeft = false;
 									enteredRight = false;
 									rotationCheck = true;
-									if(temp2.getCurrentFrame() == 1){
-										temp2.gotoAndStop(10);
+									if(clickedTile.getCurrentFrame() == 1){
+										clickedTile.gotoAndStop(10);
 									}
 								}
 							}
@@ -1737,62 +1737,62 @@ public class TopDown : MonoBehaviour
 								{
 									if(nextpos3.rotation == 180)
 									{
-										temp2.rotation = 0;
+										clickedTile.rotation = 0;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = true;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos3.rotation == 270)
 									{
-										temp2.rotation = 0;
+										clickedTile.rotation = 0;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = true;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos3.getCurrentFrame() == 2 || nextpos3.getCurrentFrame() == 11)
 								{
 									if(nextpos3.rotation == 0)
 									{
-										temp2.rotation = 0;
+										clickedTile.rotation = 0;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = true;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-												temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+												clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos3.rotation == 180)
 									{
-										temp2.rotation = 0;
+										clickedTile.rotation = 0;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = true;
 										enteredRight = false;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos3.getCurrentFrame() == 3 || nextpos3.getCurrentFrame() == 12)
 								{
-									temp2.rotation = 0;
+									clickedTile.rotation = 0;
 									enteredTop = false;
 									enteredBot = false;
 									enteredLeft = true;
 									enteredRight = false;
 									rotationCheck = true;
-									if(temp2.getCurrentFrame() == 1){
-										temp2.gotoAndStop(10);
+									if(clickedTile.getCurrentFrame() == 1){
+										clickedTile.gotoAndStop(10);
 									}
 								}
 							}
@@ -1817,67 +1817,67 @@ public class TopDown : MonoBehaviour
 								{
 									if(nextpos4.rotation == 0)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 180;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 180;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = true;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos4.rotation == 90)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 180;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 180;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = true;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos4.getCurrentFrame() == 2 || nextpos4.getCurrentFrame() == 11)
 								{
 									if(nextpos4.rotation == 0)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 180;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 180;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = true;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}else if(nextpos4.rotation == 180)
 									{
-										temp2.rotation = 0;
-										temp2.rotation = 180;
+										clickedTile.rotation = 0;
+										clickedTile.rotation = 180;
 										enteredTop = false;
 										enteredBot = false;
 										enteredLeft = false;
 										enteredRight = true;
 										rotationCheck = true;
-										if(temp2.getCurrentFrame() == 1){
-											temp2.gotoAndStop(10);
+										if(clickedTile.getCurrentFrame() == 1){
+											clickedTile.gotoAndStop(10);
 										}
 									}
 								}else if(nextpos4.getCurrentFrame() == 3 || nextpos4.getCurrentFrame() == 12)
 								{
-									temp2.rotation = 0;
-									temp2.rotation = 180;
+									clickedTile.rotation = 0;
+									clickedTile.rotation = 180;
 									enteredTop = false;
 									enteredBot = false;
 									enteredLeft = false;
 									enteredRight = true;
 									rotationCheck = true;
-									if(temp2.getCurrentFrame() == 1){
-										temp2.gotoAndStop(10);
+									if(clickedTile.getCurrentFrame() == 1){
+										clickedTile.gotoAndStop(10);
 									}
 								}
 							}
@@ -1888,22 +1888,22 @@ public class TopDown : MonoBehaviour
 			
 			// The neighbour logic only records the entry side. The rotation is put back here and
 			// is only applied when the pointer-based branch below runs.
-			temp2.rotation = oldrotation;
+			clickedTile.rotation = oldrotation;
 			if(!rotationCheck)
 			{
-				currentTarget = temp2;
+				currentTarget = clickedTile;
 				oldrotation = currentTarget.rotation;
 				// mouseX/mouseY are read in the tile's own frame, so it is set upright first;
 				// otherwise a rotated tile would report the wrong nearest edge.
 				currentTarget.rotation = 0;
 				mouseMoving = true;
-				if(temp2.mouseX > 0 )
+				if(clickedTile.mouseX > 0 )
 				{
-					if(temp2.mouseY > 0)
+					if(clickedTile.mouseY > 0)
 					{
 						// The larger of |mouseX| and |mouseY| picks the nearest edge; a tie counts
 						// as top or bottom.
-						if(Mathf.Abs(temp2.mouseX) > Mathf.Abs(temp2.mouseY))
+						if(Mathf.Abs(clickedTile.mouseX) > Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredRight = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
@@ -1913,7 +1913,7 @@ public class TopDown : MonoBehaviour
 								}
 								currentTarget.rotation = 180;
 							}
-						}else if(Mathf.Abs(temp2.mouseX) <= Mathf.Abs(temp2.mouseY))
+						}else if(Mathf.Abs(clickedTile.mouseX) <= Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredBot = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
@@ -1924,9 +1924,9 @@ public class TopDown : MonoBehaviour
 								currentTarget.rotation = 270;
 							}
 						}
-					}else if(temp2.mouseY <= 0)
+					}else if(clickedTile.mouseY <= 0)
 					{
-						if(Mathf.Abs(temp2.mouseX) > Mathf.Abs(temp2.mouseY))
+						if(Mathf.Abs(clickedTile.mouseX) > Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredRight = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
@@ -1936,7 +1936,7 @@ public class TopDown : MonoBehaviour
 								}
 								currentTarget.rotation = 180;
 							}
-						}else if(Mathf.Abs(temp2.mouseX) <= Mathf.Abs(temp2.mouseY))
+						}else if(Mathf.Abs(clickedTile.mouseX) <= Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredTop = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
@@ -1948,11 +1948,11 @@ public class TopDown : MonoBehaviour
 							}
 						}
 					}
-				}else if(temp2.mouseX <= 0)
+				}else if(clickedTile.mouseX <= 0)
 				{
-					if(temp2.mouseY > 0)
+					if(clickedTile.mouseY > 0)
 					{
-						if(Mathf.Abs(temp2.mouseX) > Mathf.Abs(temp2.mouseY))
+						if(Mathf.Abs(clickedTile.mouseX) > Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredLeft = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
@@ -1962,7 +1962,7 @@ public class TopDown : MonoBehaviour
 								}
 								currentTarget.rotation = 0;
 							}
-						}else if(Mathf.Abs(temp2.mouseX) <= Mathf.Abs(temp2.mouseY))
+						}else if(Mathf.Abs(clickedTile.mouseX) <= Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredBot = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
@@ -1973,9 +1973,9 @@ public class TopDown : MonoBehaviour
 								currentTarget.rotation = 270;
 							}
 						}
-					}else if(temp2.mouseY <= 0)
+					}else if(clickedTile.mouseY <= 0)
 					{
-						if(Mathf.Abs(temp2.mouseX) > Mathf.Abs(temp2.mouseY))
+						if(Mathf.Abs(clickedTile.mouseX) > Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredLeft = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
@@ -1985,7 +1985,7 @@ public class TopDown : MonoBehaviour
 								}
 								currentTarget.rotation = 0;
 							}
-						}else if(Mathf.Abs(temp2.mouseX) <= Mathf.Abs(temp2.mouseY))
+						}else if(Mathf.Abs(clickedTile.mouseX) <= Mathf.Abs(clickedTile.mouseY))
 						{
 							enteredTop = true;
 							if(currentTarget.getCurrentFrame() < 5 || currentTarget.getCurrentFrame() > 8){
