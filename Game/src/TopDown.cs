@@ -209,7 +209,7 @@ public class TopDown : MonoBehaviour
 	private bool lockGrid = false;
 	
 	private Vector2 endTempPos = new Vector2(0, 0);
-	private Vector2 trackTempPos2 = new Vector2(0, 0);
+	private Vector2 startTrackPos = new Vector2(0, 0);
 	
 	private AudioSource[] music;
 	private bool waitQuitMenu = false;
@@ -454,12 +454,12 @@ public class TopDown : MonoBehaviour
 			// The exit point here is a third of the stage width, in unscaled units, right of the
 			// end tile, unlike the half stage width used in Start.
 			this.endTempPos = this.gridHolder.localToGlobal(new Vector2(this.endTrack.x + (stage.stageWidth / 3f) / scale, this.endTrack.y));
-			this.trackTempPos2 = this.contentHolder.globalToLocal(new Vector2(startGlobalPos.x, startGlobalPos.y));
-			// trackTempPos2 is the start tile in contentHolder space. The locomotive is put a
+			this.startTrackPos = this.contentHolder.globalToLocal(new Vector2(startGlobalPos.x, startGlobalPos.y));
+			// startTrackPos is the start tile in contentHolder space. The locomotive is put a
 			// quarter tile right of it, which already passes the drive-in limits checked in
 			// Update.
-			this.train[0].x = trackTempPos2.x + this.startTrack.width / 4f;
-			this.train[0].y = trackTempPos2.y;
+			this.train[0].x = startTrackPos.x + this.startTrack.width / 4f;
+			this.train[0].y = startTrackPos.y;
 			this.train[1].x = this.train[0].x - this.train[0].width;
 			this.train[1].y = this.train[0].y;
 			this.train[2].x = this.train[1].x - this.train[0].width;
@@ -2496,9 +2496,9 @@ public class TopDown : MonoBehaviour
 		// 50 units/s with the stop sound until 1.5 tiles, where the player gets control and the
 		// hint timer starts.
 		if(enteringScene){
-			if(this.train[0].x < trackTempPos2.x + startTrack.width * 1.5)
+			if(this.train[0].x < startTrackPos.x + startTrack.width * 1.5)
 			{
-				if(this.train[0].x > trackTempPos2.x + startTrack.width)
+				if(this.train[0].x > startTrackPos.x + startTrack.width)
 				{
 					this.train[0].x = this.train[0].x + 50 * Time.deltaTime;
 					this.train[1].x = this.train[1].x + 50 * Time.deltaTime;
