@@ -547,7 +547,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 
 					for( int j=numPrevFramesLeft.Count-1; j > 0; j-- )
 					{
-						TPSpriteManager.TPSprite check = (TPSpriteManager.TPSprite)numPrevFramesLeft[j];
+						TPSpriteManager.TPSprite check = numPrevFramesLeft[j];
 						if( check.framespan == 1 )
 						{
 							numPrevFramesLeft.RemoveAt(j);
@@ -673,7 +673,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 
 				for( int j=numPrevFramesLeft.Count-1; j > 0; j-- )
 				{
-					TPSpriteManager.TPSprite check = (TPSpriteManager.TPSprite)numPrevFramesLeft[j];
+					TPSpriteManager.TPSprite check = numPrevFramesLeft[j];
 					if( check.framespan == 1 )
 					{
 						numPrevFramesLeft.RemoveAt(j);
