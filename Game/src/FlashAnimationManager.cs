@@ -61,8 +61,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 				// asset, and other renderers using it, keep the original texture.
 				renderer.material = Instantiate(renderer.material) as Material;
 				
-				Material matt = renderer.material;
-				matt.SetTexture("_MainTex", t);
+				renderer.material.SetTexture("_MainTex", t);
 			  }
 		  }
           }
