@@ -516,7 +516,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 			if( spanFrames )
 			{
 				lastT = Time.realtimeSinceStartup;
-				List<TPSpriteManager.TPSprite> numPrevFramesLeft = new List<TPSpriteManager.TPSprite>();
+				List<TPSpriteManager.TPSprite> carriedSprites = new List<TPSpriteManager.TPSprite>();
 				for( int k=0; k<newSequence.frames.Length; k++ )
 				{
 					FlashAnimationFrame thisf = newSequence.frames[k];
@@ -524,7 +524,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 					thisFrameList.AddRange(thisf.sprites);
 					
 					// handle the left-over sprites from the previous frame that have multiple frame spans
-					foreach( TPSpriteManager.TPSprite s in numPrevFramesLeft )
+					foreach( TPSpriteManager.TPSprite s in carriedSprites )
 					{
 						int j=0;
 						foreach( TPSpriteManager.TPSprite f in thisFrameList )
@@ -544,21 +544,21 @@ public partial class FlashAnimationManager : TPSpriteManager
 					
 					thisf.sprites = thisFrameList.ToArray();
 
-					for( int j=numPrevFramesLeft.Count-1; j > 0; j-- )
+					for( int j=carriedSprites.Count-1; j > 0; j-- )
 					{
-						TPSpriteManager.TPSprite check = numPrevFramesLeft[j];
+						TPSpriteManager.TPSprite check = carriedSprites[j];
 						if( check.framespan == 1 )
 						{
-							numPrevFramesLeft.RemoveAt(j);
+							carriedSprites.RemoveAt(j);
 						}
 					}
 					// The list is rebuilt from this frame's sprites, which already include the
 					// carried ones; the loop above removes nothing that this Clear would not.
-					numPrevFramesLeft.Clear();
+					carriedSprites.Clear();
 
 					foreach( TPSpriteManager.TPSprite s in thisf.sprites )
 					{
-						if( s.framespan > 1 ) numPrevFramesLeft.Add(s);
+						if( s.framespan > 1 ) carriedSprites.Add(s);
 					}
 				}
 			}
@@ -647,7 +647,7 @@ public partial class FlashAnimationManager : TPSpriteManager
 
 		   	// this next section accounts for frames being skipped in the parse/separate, step. It pushes sprites on their last active state
 		   	// through the animation if they are on multiple frames.
-		   	List<TPSpriteManager.TPSprite> numPrevFramesLeft = new List<TPSpriteManager.TPSprite>();
+		   	List<TPSpriteManager.TPSprite> carriedSprites = new List<TPSpriteManager.TPSprite>();
 		   	for( int k=0; k<newsequence.frames.Length; k++ )
 		   	{
 				FlashAnimationFrame thisf = newsequence.frames[k];
@@ -655,34 +655,34 @@ public partial class FlashAnimationManager : TPSpriteManager
 				thisFrameList.AddRange(thisf.sprites);
 				
 				// handle the left-over sprites from the previous frame that have multiple frame spans
-				foreach( TPSpriteManager.TPSprite sss in numPrevFramesLeft )
+				foreach( TPSpriteManager.TPSprite sprite in carriedSprites )
 				{
 				  	int j=0;
 				  	foreach( TPSpriteManager.TPSprite f in thisFrameList )
 				  	{
-						if( sss.z > f.z ) j++;
+						if( sprite.z > f.z ) j++;
 						else break;
 				  	}
 					
-				  	thisFrameList.Insert(j, sss);		// insert: pushes everything after this point up an index      
-					sss.framespan--;
+				  	thisFrameList.Insert(j, sprite);		// insert: pushes everything after this point up an index      
+					sprite.framespan--;
 				}
 				
 				thisf.sprites = thisFrameList.ToArray();
 
-				for( int j=numPrevFramesLeft.Count-1; j > 0; j-- )
+				for( int j=carriedSprites.Count-1; j > 0; j-- )
 				{
-					TPSpriteManager.TPSprite check = numPrevFramesLeft[j];
+					TPSpriteManager.TPSprite check = carriedSprites[j];
 					if( check.framespan == 1 )
 					{
-						numPrevFramesLeft.RemoveAt(j);
+						carriedSprites.RemoveAt(j);
 					}
 				}
-				numPrevFramesLeft.Clear();
+				carriedSprites.Clear();
 
-				foreach( TPSpriteManager.TPSprite sss in thisf.sprites )
+				foreach( TPSpriteManager.TPSprite sprite in thisf.sprites )
 				{
-					if( sss.framespan > 1 ) numPrevFramesLeft.Add(sss);
+					if( sprite.framespan > 1 ) carriedSprites.Add(sprite);
 				}
 		   	}
 		}
