@@ -958,15 +958,15 @@ public class BuildTrain : MonoBehaviour
 	
 	private void trainJourney()//train steps
 	{
-		Vector2 stop = track.localToGlobal(new Vector2(locomotive.x, locomotive.y));//locomotive global position
-		Vector2 stopl = intro.localToGlobal(new Vector2(stopLight.x, stopLight.y));//stoplight mc
+		Vector2 locoPos = track.localToGlobal(new Vector2(locomotive.x, locomotive.y));//locomotive global position
+		Vector2 stopLightPos = intro.localToGlobal(new Vector2(stopLight.x, stopLight.y));//stoplight mc
 		if(cartsPlaced < 2)//if only 1 or less carts placed then..
 		{
 			// With fewer than two carts, the train brakes once it is within 20% of the stage width
 			// of the point 20% short of the stoplight. It stops there, and the build step begins.
-			if(stop.x < stopl.x - stage.stageWidth*0.2f)// cart x is less than stoplight less 20%
+			if(locoPos.x < stopLightPos.x - stage.stageWidth*0.2f)// cart x is less than stoplight less 20%
 			{
-				if (stopl.x - stage.stageWidth*0.2f - stop.x < stage.stageWidth*0.2f) //if stoplight x diff to cart x is less than 20%
+				if (stopLightPos.x - stage.stageWidth*0.2f - locoPos.x < stage.stageWidth*0.2f) //if stoplight x diff to cart x is less than 20%
 				{//then stop train
 					if (!sound2Running)
 					{
@@ -995,7 +995,7 @@ public class BuildTrain : MonoBehaviour
 			
 		}else if(cartsPlaced >= 3)//if 3 carts or more are placed
 		{
-			if(stop.x > stage.stageWidth*1.7f) //if train is past the stage by a % for 3carts
+			if(locoPos.x > stage.stageWidth*1.7f) //if train is past the stage by a % for 3carts
 			{
 				canRemove = false; //carts can't be changed when moving train
 			}
