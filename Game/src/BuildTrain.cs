@@ -504,14 +504,14 @@ public class BuildTrain : MonoBehaviour
 		}
 	}
 	
-	private void checkPosition(MovieClip e, int type)
+	private void checkPosition(MovieClip cart, int type)
 	{
 		if(type == 1)
 		{
-			tempMC = cartPanel.localToGlobal(new Vector2(e.x, e.y));
+			tempMC = cartPanel.localToGlobal(new Vector2(cart.x, cart.y));
 		}else
 		{
-			tempMC = locomotive.localToGlobal(new Vector2(e.x, e.y));
+			tempMC = locomotive.localToGlobal(new Vector2(cart.x, cart.y));
 		}
 				
 		// Slot positions are recomputed on each check because the locomotive may have been dragged
@@ -528,7 +528,7 @@ public class BuildTrain : MonoBehaviour
  			showHelpPanel = false;
 			helpPanel.visible = false;
 			
-			firstCart.setFrame(e.getCurrentFrame());
+			firstCart.setFrame(cart.getCurrentFrame());
 			
 			cart1BWheel = firstCart.getChildByName("backwheelMc") as MovieClip;
 			cart1FWheel = firstCart.getChildByName("frontwheelMc") as MovieClip;
@@ -561,7 +561,7 @@ public class BuildTrain : MonoBehaviour
 			showHelpPanel = false;
 			helpPanel.visible = false;
         
- 			secondCart.setFrame(e.getCurrentFrame());
+ 			secondCart.setFrame(cart.getCurrentFrame());
 			
 			cart2BWheel = secondCart.getChildByName("backwheelMc") as MovieClip;
 			cart2FWheel = secondCart.getChildByName("frontwheelMc") as MovieClip;
@@ -589,7 +589,7 @@ public class BuildTrain : MonoBehaviour
 			showHelpPanel = false;
 			helpPanel.visible = false;
         
-			thirdCart.setFrame(e.getCurrentFrame());
+			thirdCart.setFrame(cart.getCurrentFrame());
 			
 			cart3BWheel = thirdCart.getChildByName("backwheelMc") as MovieClip;
 			cart3FWheel = thirdCart.getChildByName("frontwheelMc") as MovieClip;
