@@ -83,7 +83,7 @@ public class BuildTrain : MonoBehaviour
 	private float oldPos;
 	private MovieClip moving = new MovieClip(); //holds current moving cart/ locomotive
 	private MovieClip cartPanel;
-	private Vector2 tempMC = new Vector2();
+	private Vector2 cartGlobalPos = new Vector2();
 	private Vector2 originalPos;
 	private int cartsPlaced = 0;
 	private bool cart1Placed = false;
@@ -508,10 +508,10 @@ public class BuildTrain : MonoBehaviour
 	{
 		if(type == 1)
 		{
-			tempMC = cartPanel.localToGlobal(new Vector2(cart.x, cart.y));
+			cartGlobalPos = cartPanel.localToGlobal(new Vector2(cart.x, cart.y));
 		}else
 		{
-			tempMC = locomotive.localToGlobal(new Vector2(cart.x, cart.y));
+			cartGlobalPos = locomotive.localToGlobal(new Vector2(cart.x, cart.y));
 		}
 				
 		// Slot positions are recomputed on each check because the locomotive may have been dragged
@@ -523,7 +523,7 @@ public class BuildTrain : MonoBehaviour
  		// Drop targets are the three slots at 375, 750 and 1125 locomotive-local units behind the
  		// engine. A drop counts when it is within 150 scaled units. The first slot in range wins,
  		// so overlapping ranges favour the front cart.
- 		if (Vector2.Distance(cartOnePos, tempMC) < 150 * scale)
+ 		if (Vector2.Distance(cartOnePos, cartGlobalPos) < 150 * scale)
  		{   
  			showHelpPanel = false;
 			helpPanel.visible = false;
@@ -556,7 +556,7 @@ public class BuildTrain : MonoBehaviour
 			firstHiLight.gotoAndStop(2);
 			this.audio.PlayOneShot(placeCart);
 		}
-		else if (Vector2.Distance(cartTwoPos, tempMC) < 150 * scale)
+		else if (Vector2.Distance(cartTwoPos, cartGlobalPos) < 150 * scale)
 		{
 			showHelpPanel = false;
 			helpPanel.visible = false;
@@ -584,7 +584,7 @@ public class BuildTrain : MonoBehaviour
 			secondHiLight.gotoAndStop(2);
 			this.audio.PlayOneShot(placeCart);
 		}
-		else if (Vector2.Distance(cartThreePos, tempMC) < 150 * scale)
+		else if (Vector2.Distance(cartThreePos, cartGlobalPos) < 150 * scale)
 		{
 			showHelpPanel = false;
 			helpPanel.visible = false;
@@ -634,7 +634,7 @@ public class BuildTrain : MonoBehaviour
 			if(mc.name != "locomotive")
 			{
 				moving = mc;
-				tempMC = cartPanel.localToGlobal(new Vector2(mc.x, mc.y));
+				cartGlobalPos = cartPanel.localToGlobal(new Vector2(mc.x, mc.y));
 			}
 			prevTrainPos = new Vector2(track.mouseX, track.mouseY);
 			trainPressed = true;
@@ -896,13 +896,13 @@ public class BuildTrain : MonoBehaviour
 			// Otherwise it snaps back unchanged. cartOnePos, cartTwoPos and cartThreePos hold the
 			// values from the last checkPosition, so they must have been set by an earlier
 			// placement.
-			tempMC = locomotive.localToGlobal(new Vector2(m.x, m.y));
+			cartGlobalPos = locomotive.localToGlobal(new Vector2(m.x, m.y));
 			doRemove = false;
 			changedOne = true;
 		
 			if (m.name == "firstCart")
 			{
-				if (Vector2.Distance(cartOnePos, tempMC) > 150 * scale)
+				if (Vector2.Distance(cartOnePos, cartGlobalPos) > 150 * scale)
 				{
 					// With type 2 the cart's local position is read through the locomotive, so a
 					// cart dropped onto another slot fills that slot too.
@@ -920,7 +920,7 @@ public class BuildTrain : MonoBehaviour
 			}
 			else if(m.name == "secondCart")
 			{
-				if (Vector2.Distance(cartTwoPos, tempMC) > 150 * scale)
+				if (Vector2.Distance(cartTwoPos, cartGlobalPos) > 150 * scale)
 				{
 					checkPosition(m, 2);
 					secondCart.gotoAndStop(5);
@@ -934,7 +934,7 @@ public class BuildTrain : MonoBehaviour
 			}
 			else if(m.name == "thirdCart")
 			{
-				if (Vector2.Distance(cartThreePos, tempMC) > 150 * scale)
+				if (Vector2.Distance(cartThreePos, cartGlobalPos) > 150 * scale)
 				{
 					checkPosition(m, 2);
 					thirdCart.gotoAndStop(5);
