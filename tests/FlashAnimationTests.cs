@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Issue 13: the FlashAnimationManager component, through the host's flashAnimation scene.</summary>
+    /// <summary>The FlashAnimationManager component, through the host's flashAnimation scene.</summary>
     public class FlashAnimationTests
     {
         static string Quads(string output, string name, int listing)
