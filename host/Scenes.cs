@@ -1,4 +1,4 @@
-// The game's scenes as the code implies them (DESIGN.md): the boot scene and the nine levels, each level
+// The game's scenes as the code implies them: the boot scene and the nine levels, each level
 // with its Main Camera (music and the uniSWF overlay that owns the stage) and its LevelController, whose
 // prefab fields point at one template GameObject per screen component.
 using System;

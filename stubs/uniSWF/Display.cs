@@ -1,6 +1,6 @@
 // Stand-in for uniSWF's display list (pumpkin.display): DisplayObject, DisplayObjectContainer, MovieClip
 // built from the blank placeholder art, Stage, and the camera behaviour that runs them each frame.
-// Written for this project from the sources' calls and DESIGN.md; nothing is drawn.
+// Written for this project from the sources' calls; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using pumpkin.events;
